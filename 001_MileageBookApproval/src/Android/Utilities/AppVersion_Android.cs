@@ -1,0 +1,42 @@
+using System;
+
+using Android.Content;
+using Android.Content.PM;
+
+using Plugin.CurrentActivity;
+
+using MileageBook.Approval.Forms.Utilities;
+
+namespace MileageBook.Approval.Android.Utilities
+{
+	public class AppVersion_Android : IAppVersion
+	{
+		public string GetAppVersion()
+		{
+			// "?" is returned when no context is available.
+			string app_Version = "?";
+
+			// this is back flipped in the app startup as CrossCurrentActivity comes null
+			if (CrossCurrentActivity.Current.AppContext != null)
+			{
+				// The version name comes from the current Activity's PackageManager but uses the
+				// AppContext's package name, so Activity must be non-null here as well.
+				app_Version = CrossCurrentActivity.Current.Activity.PackageManager
+											  .GetPackageInfo(CrossCurrentActivity.Current.AppContext.PackageName, 0)
+											  .VersionName;
+
+				return app_Version;
+			}
+			else if (global::Android.App.Application.Context != null)
+			{
+				app_Version = global::Android.App.Application.Context.PackageManager
+											  .GetPackageInfo(global::Android.App.Application.Context.PackageName, 0)
+											  .VersionName;
+
+				return app_Version;
+			}
+			else
+				return app_Version;
+		}
+	}
+}

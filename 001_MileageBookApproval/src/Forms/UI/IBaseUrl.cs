@@ -1,0 +1,7 @@
+namespace MileageBook.Approval.Forms.UI
+{
+    public interface IBaseUrl
+    {
+        string Get();
+    }
+}

@@ -1,0 +1,10 @@
+namespace MileageBook.Approval.Forms.Utilities
+{
+    /// <summary>
+    /// Opens the MileageBook app.
+    /// </summary>
+    interface IAppStoreManager
+    {
+        void OpenMileageBookApp();
+    }
+}
