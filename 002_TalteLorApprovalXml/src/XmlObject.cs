@@ -49,7 +49,8 @@ namespace TalteLor.Approval.Xml
             using (var reader = new System.IO.StringReader(xml))
             using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
             {
-                obj = deserializeObj.Deserialize(xmlReader);
+                if (deserializeObj.CanDeserialize(xmlReader))
+                    obj = deserializeObj.Deserialize(xmlReader);
             }
 
             return obj;
