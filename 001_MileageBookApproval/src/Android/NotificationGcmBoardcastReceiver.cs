@@ -95,10 +95,12 @@ namespace MileageBook.Approval.Android
 				var keys = intent.Extras.KeySet();
                 var mssgText = "";
                 var path = "";
+                var lockey = "";
 
                 if (keys.Contains("msg"))
                 {
                     mssgText = intent.Extras.GetString("msg");
+                    lockey = mssgText.Split('.')[0];
 
                     var localizedService = new MileageBook.Approval.Android.Utilities.LocalizedString_Android();
 
@@ -127,8 +129,9 @@ namespace MileageBook.Approval.Android
 				{
                     if (AndroidApplication.GetAppContext() != null)
                     {
-                        // check that notification should be displayed inside the app 
-                        if (MileageBook.Approval.Forms.Utilities.NotificationManager.ShowNotificationInApp(path))
+                        // check that notification should be displayed inside the app (decided by the
+                        // message's localization key, not by its path)
+                        if (MileageBook.Approval.Forms.Utilities.NotificationManager.ShowNotificationInApp(lockey))
                             App.ShowNotificationAlert(mssgText);
                     }
 				}

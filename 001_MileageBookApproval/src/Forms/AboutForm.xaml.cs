@@ -56,7 +56,7 @@ namespace MileageBook.Approval.Forms
             detailsStack.Swipe += (object s, SwipeEventArgs e) =>
             {
                 // Only a right swipe on the details area navigates back.
-                if (e.Direction == SwipeDirection.Right)
+                if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
                 {
                     GoBack();
                 }

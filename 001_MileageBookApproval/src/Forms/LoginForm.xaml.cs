@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Microsoft.IdentityModel.Clients.ActiveDirectory;
-using MileageBook.Approval.Xml;
+using ResultErrorCode = TalteLor.Approval.Xml.ResultErrorCode;
 using MileageBook.Approval.Forms.Connection;
 using MileageBook.Approval.Forms.Data;
-using MileageBook.Approval.Forms.PlatformServices;
 using MileageBook.Approval.Forms.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -395,10 +394,10 @@ namespace MileageBook.Approval.Forms
             else
             {
                 ShowActivityIndicator = false;
-                if (cm.ResultXml.Result.ErrorCode == ResultErrorCode.NotAnMBUser || cm.ResultXml.Result.ErrorCode == ResultErrorCode.NotAnMBApprover)
+                if (cm.ResultXml.Result.ErrorCode == ResultErrorCode.LoginUserDoesNotExists || cm.ResultXml.Result.ErrorCode == ResultErrorCode.LoginUserIsNotAnApprover)
                 {
                     string msg = LocalizationManager.GetString("LoginMsgNotAnUser");
-                    if (cm.ResultXml.Result.ErrorCode == ResultErrorCode.NotAnMBApprover)
+                    if (cm.ResultXml.Result.ErrorCode == ResultErrorCode.LoginUserIsNotAnApprover)
                     {
                         msg = LocalizationManager.GetString("LoginMsgNotAnApprover");
                     }

@@ -252,7 +252,7 @@ namespace MileageBook.Approval.Forms
             // Swiping right goes back, the same as pressing Cancel.
             rootLayout.Swipe += async (object s, SwipeEventArgs e) =>
             {
-                if (e.Direction == SwipeDirection.Right)
+                if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
                 {
                     // This is a dual gesture so that the Form can swipe back.
                     await this.NavigateBack();

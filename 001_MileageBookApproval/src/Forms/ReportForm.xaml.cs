@@ -263,7 +263,7 @@ namespace MileageBook.Approval.Forms
             {
                 switch (e.Direction)
                 {
-                    case SwipeDirection.Right:
+                    case Controls.SwipeDirection.SwipeLeftToRight:
                         // A right swipe acts like the back button for this page only.
                         GoBack();
                         break;

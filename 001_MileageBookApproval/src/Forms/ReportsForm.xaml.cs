@@ -115,7 +115,7 @@ namespace MileageBook.Approval.Forms
             };
 
 
-            headerLayout = Build.Controls.MBPageHeader.Create(LocalizationManager.GetString("ReportsFormTitle"), null, null, ImageSources.OptionsMenuButton, centerMenuTap);
+            headerLayout = MBPageHeader.Create(LocalizationManager.GetString("ReportsFormTitle"), null, null, ImageSources.OptionsMenuButton, centerMenuTap);
 
 
             activityView = new MBActivityIndicatorView();

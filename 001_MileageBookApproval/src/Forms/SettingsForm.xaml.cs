@@ -66,7 +66,7 @@ namespace MileageBook.Approval.Forms
             {
                 // Only a right swipe goes back, and only on the details area. Other directions are
                 // ignored.
-                if (e.Direction == SwipeDirection.Right)
+                if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
                 {
                     GoBack();
                 }

@@ -137,7 +137,7 @@ namespace MileageBook.Approval.Forms
 		private void OnGesture(object sender, SwipeEventArgs e)
 		{
 			// Only a right swipe goes back, and swipes do not pass through the tap guard above.
-			if (e.Direction == SwipeDirection.Right)
+			if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
 			{
 				GoBack();
 			}

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MileageBook.Approval.Forms.Data;
 using MileageBook.Approval.Forms.UI;
-using MileageBook.Approval.Forms.Services;
 using MileageBook.Approval.Forms.Utilities;
 using MileageBook.Approval.Forms.Controls;
 
@@ -76,7 +75,7 @@ namespace MileageBook.Approval.Forms
 			mainLayout.Swipe += async delegate (object sender, SwipeEventArgs e)
 			{
 				// Only a right swipe goes back.
-				if (e.Direction == SwipeDirection.Right)
+				if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
 				{
 					await this.NavigateBack();
 				}

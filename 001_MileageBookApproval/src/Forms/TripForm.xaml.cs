@@ -494,7 +494,7 @@ namespace MileageBook.Approval.Forms
 		private void RootLayout1_Swipe(object sender, SwipeEventArgs e)
 		{
 			// Other swipe directions are ignored.
-			if (e.Direction == SwipeDirection.Right)
+			if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
 			{
 				GoBack();
 			}
@@ -502,7 +502,7 @@ namespace MileageBook.Approval.Forms
 
 		void rootLayout1_Swipe(object sender, SwipeEventArgs e)
 		{
-			if (e.Direction == SwipeDirection.Right)
+			if (e.Direction == Controls.SwipeDirection.SwipeLeftToRight)
 			{
 				GoBack();
 			}

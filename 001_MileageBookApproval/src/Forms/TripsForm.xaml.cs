@@ -151,7 +151,7 @@ namespace MileageBook.Approval.Forms
             };
             rootLayout.Swipe += async (s, e) =>
             {
-                if (e.Direction == SwipeDirection.Down)
+                if (e.Direction == Controls.SwipeDirection.Down)
                 {
                     GoBack();
                 }

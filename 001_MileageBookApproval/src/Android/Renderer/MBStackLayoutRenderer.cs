@@ -80,11 +80,11 @@ namespace MileageBook.Approval.Android.Renderer
                 {
                     if (velocityX > 0)
                     {
-                        renderer.RaiseSwipeEvent(new SwipeEventArgs(SwipeDirection.SwipeLeftToRight));
+                        renderer.RaiseSwipeEvent(new SwipeEventArgs(Forms.Controls.SwipeDirection.SwipeLeftToRight));
                     }
                     else if (velocityX < 0)
                     {
-                        renderer.RaiseSwipeEvent(new SwipeEventArgs(SwipeDirection.SwipeRightToLeft));
+                        renderer.RaiseSwipeEvent(new SwipeEventArgs(Forms.Controls.SwipeDirection.SwipeRightToLeft));
                     }
                 }
                 // The swipe event is raised in addition to the default fling handling, not instead

@@ -1,5 +1,6 @@
 using Xamarin.Forms.Platform.Android;
 using MileageBook.Approval.Android.Renderer;
+using MileageBook.Approval.Forms.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using System;

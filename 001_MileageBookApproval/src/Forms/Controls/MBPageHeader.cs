@@ -49,16 +49,16 @@ namespace MileageBook.Approval.Forms.Controls
 		/// A button is added only when its image source is non-null; its gesture recognizer is
 		/// taken as given.
 		/// </summary>
-		public static MBPageHeader Create(string title, ImageSource backimagesrc = null, IGestureRecognizer backGestureRecognizer = null, ImageSource menuimagesrc = null, IGestureRecognizer menuGestureRecognizer = null)
+		public static MBPageHeader Create(string title, ImageSource backButtonImageSource = null, IGestureRecognizer backButtonTap = null, ImageSource menuimagesrc = null, IGestureRecognizer menuGestureRecognizer = null)
 		{
 			MBPageHeader view = new MBPageHeader
 			{
 				Title = title,
 			};
 
-			if (backimagesrc != null)
+			if (backButtonImageSource != null)
 			{
-				view.SetBackButton(backimagesrc, backGestureRecognizer);
+				view.SetBackButton(backButtonImageSource, backButtonTap);
 			}
 
 			if (menuimagesrc != null)

@@ -24,4 +24,13 @@ namespace MileageBook.Approval.Forms.Controls
 				Swipe(this, e);
 		}
 	}
+
+    public enum SwipeDirection
+    {
+        SwipeLeftToRight,
+        SwipeRightToLeft,
+        Down
+    }
+
+    public delegate void GestureEventHandler(object sender, SwipeEventArgs e);
 }

@@ -87,7 +87,7 @@ namespace MileageBook.Approval.Forms.Data
 			try
 			{
                 int dbVersion = App.AppStorage.Version;
-                return ((AppStorage.CurrentVersion != dbVersion));
+                return ((Data.AppStorage.CurrentVersion != dbVersion));
 			}
 			catch
 			{
@@ -103,7 +103,7 @@ namespace MileageBook.Approval.Forms.Data
         /// Returns false without writing anything when the reply is missing or not successful, so a
         /// failed call leaves the local data as it was.
         /// </summary>
-        public bool HandleXml(MileageBook.Approval.Xml.ApprovalResultXml xml, string APIName)
+        public bool HandleXml(TalteLor.Approval.Xml.ApprovalResultXml xml, string APIName)
         {
             if (xml == null)
                 return false;
@@ -123,7 +123,7 @@ namespace MileageBook.Approval.Forms.Data
             {
                 // Trip Reports..
                 TripReport.DeleteAllReports();
-                foreach (MileageBook.Approval.Xml.TripReport xmlTripReport in xml.Reports)
+                foreach (TalteLor.Approval.Xml.TripReport xmlTripReport in xml.Reports)
                 {
                     TripReport.CreateOrUpdateFromXml(xmlTripReport);
                 }
@@ -133,7 +133,7 @@ namespace MileageBook.Approval.Forms.Data
             // not in the reply are kept.
             if (APIName == "ApprovalRejectTrip" && xml.Reports != null)
             {
-                foreach (MileageBook.Approval.Xml.TripReport xmlTripReport in xml.Reports)
+                foreach (TalteLor.Approval.Xml.TripReport xmlTripReport in xml.Reports)
                 {
                     TripReport.CreateOrUpdateFromXml(xmlTripReport);
                 }

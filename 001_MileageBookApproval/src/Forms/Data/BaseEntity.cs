@@ -22,13 +22,13 @@ namespace MileageBook.Approval.Forms.Data
             }
         }
 
-        public event PropertyChangingEventHandler PropertyChanging;
+        public event System.ComponentModel.PropertyChangingEventHandler PropertyChanging;
 
         protected void NotifyPropertyChanging([CallerMemberName] string propertyName = null)
         {
             if (PropertyChanging != null)
             {
-                PropertyChanging(this, new PropertyChangingEventArgs(propertyName));
+                PropertyChanging(this, new System.ComponentModel.PropertyChangingEventArgs(propertyName));
             }
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using SQLite;
-using MileageBook.Approval.Xml;
+using TalteLor.Approval.Xml;
 using MileageBookApprovalApp;
 using MileageBook.Approval.Forms.Utilities;
 
@@ -45,7 +45,7 @@ namespace MileageBook.Approval.Forms.Data
 		/// Relies on the XML enum and this enum sharing numeric values; the cast does not check the
 		/// range, so an unknown value is stored as a number with no named member.
 		/// </summary>
-		public DistanceUnit FromXml(MileageBook.Approval.Xml.DistanceUnit xml)
+		public DistanceUnit FromXml(TalteLor.Approval.Xml.DistanceUnit xml)
 		{
 			return (DistanceUnit)((int)xml);
 		}
@@ -54,7 +54,7 @@ namespace MileageBook.Approval.Forms.Data
 		/// Same numeric mapping as the unit overload; the localized label falls back to an empty
 		/// string for values outside the named members.
 		/// </summary>
-		public IDFieldLabelType FromXml(MileageBook.Approval.Xml.IDFieldLableType xml)
+		public IDFieldLabelType FromXml(TalteLor.Approval.Xml.IDFieldLableType xml)
 		{
 			return (IDFieldLabelType)((int)xml);
 		}
@@ -63,7 +63,7 @@ namespace MileageBook.Approval.Forms.Data
         /// Settings are tied to the current user from AppStorage, not to anything in the XML.
         /// Fingerprint choice is local only and is not touched here.
         /// </summary>
-        public void FromXml(MileageBook.Approval.Xml.Settings xmlSettings)
+        public void FromXml(TalteLor.Approval.Xml.Settings xmlSettings)
         {
             this.UserID = MileageBookApprovalApp.App.AppStorage.CurrentUserID;
             this.UseTime = xmlSettings.UseTime;

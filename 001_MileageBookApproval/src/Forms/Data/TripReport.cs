@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MileageBook.Approval.Forms.Controls;
 using MileageBook.Approval.Forms.Utilities;
-using MileageBook.Approval.Xml;
+using TalteLor.Approval.Xml;
 using MileageBookApprovalApp;
 using static MileageBook.Approval.Forms.RejectHistoryVisivility;
 
@@ -221,7 +221,7 @@ namespace MileageBook.Approval.Forms.Data
             ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM TripReport WHERE TripReport.UserID == " + App.AppStorage.CurrentUserID );
         }
 
-        public static void CreateOrUpdateFromXml(MileageBook.Approval.Xml.TripReport xml)
+        public static void CreateOrUpdateFromXml(TalteLor.Approval.Xml.TripReport xml)
         {
             // The lookup is limited to the current user, so the same report ID under another user
             // is treated as a new report.
@@ -695,7 +695,7 @@ namespace MileageBook.Approval.Forms.Data
 
         #endregion
 
-        public void FromXmlModel(MileageBook.Approval.Xml.TripReport xmlReport, bool create_trips = true)
+        public void FromXmlModel(TalteLor.Approval.Xml.TripReport xmlReport, bool create_trips = true)
         {
             // These setters only raise change notifications when a value actually differs, so
             // re-importing identical data raises no notifications.

@@ -1,0 +1,32 @@
+// Stands in for Xamarin.Essentials' Connectivity: the network state is the phone's
+// (AndroidPhone.Online), reached over WiFi.
+using System.Collections.Generic;
+using Android.App;
+
+namespace Xamarin.Essentials
+{
+    public enum NetworkAccess
+    {
+        Unknown = 0,
+        None = 1,
+        Local = 2,
+        ConstrainedInternet = 3,
+        Internet = 4
+    }
+
+    public enum ConnectionProfile
+    {
+        Unknown = 0,
+        Bluetooth = 1,
+        Cellular = 2,
+        Ethernet = 3,
+        WiFi = 4
+    }
+
+    public static class Connectivity
+    {
+        public static NetworkAccess NetworkAccess => AndroidPhone.Online ? NetworkAccess.Internet : NetworkAccess.None;
+
+        public static IEnumerable<ConnectionProfile> ConnectionProfiles => AndroidPhone.Online ? new[] { ConnectionProfile.WiFi } : new ConnectionProfile[0];
+    }
+}
