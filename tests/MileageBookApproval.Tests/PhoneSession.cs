@@ -17,7 +17,7 @@ namespace MileageBookApproval.Tests
         public const string ApproverPassword = "secret1";
 
         static readonly string Root = FindRoot();
-        static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+        static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
 
         Process server;
         Process phone;
