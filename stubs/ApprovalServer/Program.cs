@@ -121,16 +121,17 @@ namespace ApprovalServer
                         return Fail(reply, code);
 
                     // Rejecting again replaces the trip's rejection in this report; cancelling
-                    // removes it. A rejection from an earlier report (OriginalReportID) stays.
+                    // removes it. A rejection from an earlier report (a non-zero OriginalReportID,
+                    // the report it was rejected in) stays.
                     var history = report.Report.TripRejectHistoryItems ??= new List<TripRejectHistory>();
-                    history.RemoveAll(h => h.TripID == action.TripID && h.OriginalReportID == h.ReportID);
+                    history.RemoveAll(h => h.TripID == action.TripID && h.OriginalReportID == 0);
                     if (apiName == "ApprovalRejectTrip")
                     {
                         history.Add(new TripRejectHistory
                         {
                             TripID = action.TripID,
                             ReportID = action.ReportID,
-                            OriginalReportID = action.ReportID,
+                            OriginalReportID = 0,
                             RejectDateTime = action.RejectDateTime,
                             Reason = action.RejectComment,
                             RejectedByName = user.Name

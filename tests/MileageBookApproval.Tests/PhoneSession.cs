@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using TalteLor.Approval.Xml;
 
 namespace MileageBookApproval.Tests
 {
@@ -28,17 +30,25 @@ namespace MileageBookApproval.Tests
         public PhoneSession(string home = null)
         {
             Home = home ?? Directory.CreateTempSubdirectory("phone-").FullName;
+            server = StartServer(Home, out string serverAddress);
+            ServerAddress = serverAddress;
+            StartPhone();
+        }
+
+        /// <summary>Starts the server stand-in alone on a free loopback port; the caller stops it.</summary>
+        public static Process StartServer(string home, out string serverAddress)
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            ServerAddress = "http://127.0.0.1:" + port;
+            serverAddress = "http://127.0.0.1:" + port;
 
-            server = Start("stubs/ApprovalServer/bin/" + Configuration + "/net10.0/ApprovalServer.dll", port.ToString(), Home);
+            var server = Start("stubs/ApprovalServer/bin/" + Configuration + "/net10.0/ApprovalServer.dll", port.ToString(), home);
             var line = server.StandardOutput.ReadLine();
             if (line == null || !line.StartsWith("listening"))
                 throw new InvalidOperationException("server did not start: " + server.StandardError.ReadToEnd());
-            StartPhone();
+            return server;
         }
 
         /// <summary>The phone is switched off and on again, keeping its HOME (its database).</summary>
@@ -70,6 +80,20 @@ namespace MileageBookApproval.Tests
             return Send("tap Log in");
         }
 
+        /// <summary>
+        /// Sends one call straight to the server, as another phone of that user would (acting on
+        /// the report when one is given), and returns the server's reply.
+        /// </summary>
+        public ApprovalResultXml Call(string apiName, int reportID = 0, string email = Approver, string password = ApproverPassword)
+        {
+            var request = new ApprovalXml { LoginInfo = new LoginInfo { Email = email, Password = password } };
+            if (reportID != 0)
+                request.TripReportAction = new TripReportAction { ReportID = reportID, Action = apiName == "ApprovalApprove" ? TripReportActionType.Approved : TripReportActionType.Rejected };
+            using var client = new HttpClient();
+            var reply = client.PostAsync(ServerAddress + "/" + apiName, new StringContent(request.ToXML(), Encoding.UTF8, "text/xml")).Result;
+            return ApprovalResultXml.ParseXML(reply.Content.ReadAsStringAsync().Result);
+        }
+
         string ReadScreen()
         {
             var text = new StringBuilder();
@@ -93,6 +117,7 @@ namespace MileageBookApproval.Tests
             info.ArgumentList.Add(Path.Combine(Root, dll));
             info.ArgumentList.Add(argument);
             info.Environment["HOME"] = home;
+            info.Environment["LC_ALL"] = "C.UTF-8";
             return Process.Start(info);
         }
 

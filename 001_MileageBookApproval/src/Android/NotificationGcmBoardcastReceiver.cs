@@ -123,14 +123,13 @@ namespace MileageBook.Approval.Android
                 ActivityManager.RunningAppProcessInfo myProcess = new ActivityManager.RunningAppProcessInfo();
                 ActivityManager.GetMyMemoryState(myProcess);
 
-				// In the foreground the alert is shown inside the app, and only if the path allows
-				// it. Otherwise a tray notification is posted.
+				// In the foreground the alert is shown inside the app, and only if the message's key
+				// allows it. Otherwise a tray notification is posted.
 				if (myProcess.Importance == global::Android.App.Importance.Foreground)
 				{
                     if (AndroidApplication.GetAppContext() != null)
                     {
-                        // check that notification should be displayed inside the app (decided by the
-                        // message's localization key, not by its path)
+                        // check that notification should be displayed inside the app 
                         if (MileageBook.Approval.Forms.Utilities.NotificationManager.ShowNotificationInApp(lockey))
                             App.ShowNotificationAlert(mssgText);
                     }
