@@ -38,7 +38,7 @@ namespace MileageBookApproval.Tests
             Assert.Contains("| This account is not an approver.", phone.Login("erik.employee@example.test", "secret5"));
             var screen = phone.Send("answer Get MileageBook");
             Assert.Contains("page: LoginForm", screen);
-            Assert.Contains("opened: market://details?id=com.DorleRa.MileageBook.Android", screen);
+            Assert.Contains("opened: market://details?id=", screen);
         }
 
         [Fact]

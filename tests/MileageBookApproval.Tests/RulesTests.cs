@@ -135,6 +135,18 @@ namespace MileageBookApproval.Tests
         }
 
         [Fact]
+        public void PushRegistrationAtLoginTagsTheUsersEmailAndAll()
+        {
+            AndroidPhone.Run(() =>
+            {
+                LogInLocally("erik employee@example.test");
+                MileageBook.Approval.Forms.Utilities.NotificationManager.RegisterForNotifications();
+            });
+            AndroidPhone.RunUntilIdle(TimeSpan.FromSeconds(10));
+            Assert.Equal(new[] { "erikemployee@example.test", "all" }, AndroidPhone.HubRegistration.Tags);
+        }
+
+        [Fact]
         public void ServerRefusesActingTwiceOrOnOthersReportsAndTripsButNotAnADPassword()
         {
             var server = PhoneSession.StartServer(app.Home, out string address);
