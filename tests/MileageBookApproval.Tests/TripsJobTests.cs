@@ -18,6 +18,12 @@ namespace MileageBookApproval.Tests
             Assert.Contains("row: Time: | 08:05 - 08:52 | [icon_map_pin.png] | Vesterbrogade 14, 1620 København V | Københavnsvej 210, 4000 Roskilde"
                 + " | Odometer: | 48210 - 48245 | Trip type: | Business | Purpose: | Customer visit Roskilde | Project: | P-1042"
                 + " | Notes: | Quarterly meeting with Roskilde Tools | Distance | 34.6 km | [Reject]", screen);
+
+            // The AD approver's account turns the odometer, the trip types and the ID field off.
+            using var other = new PhoneSession();
+            other.Send("type Email ben.ad@example.test");
+            Assert.Contains("row: Time: | 08:00 - 09:55 | [icon_map_pin.png] | Amagerbrogade 50, 2300 København S | Ørbækvej 350, 5220 Odense SØ"
+                + " | Purpose: | Trade fair Odense | Notes: | Second fair day, booth 14 | Distance | 141.2 km | [Reject]", other.Send("pick 282.0 km"));
         }
 
         [Fact]
