@@ -293,7 +293,22 @@ namespace Android.App
         /// <summary>The back key.</summary>
         public static void Back()
         {
-            Run(() => CurrentActivity?.OnBackPressed());
+            Run(() =>
+            {
+                object dialog;
+                lock (dialogs)
+                {
+                    dialog = dialogs.LastOrDefault();
+                    dialogs.Remove(dialog);
+                }
+                // An open dialog is cancelled by the back key; otherwise the activity gets it.
+                if (dialog is AlertArguments alert)
+                    alert.SetResult(false);
+                else if (dialog is ActionSheetArguments sheet)
+                    sheet.SetResult(sheet.Cancel);
+                else
+                    CurrentActivity?.OnBackPressed();
+            });
         }
 
         /// <summary>The home key: the app goes to the background.</summary>
