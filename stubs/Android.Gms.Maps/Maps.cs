@@ -41,17 +41,12 @@ namespace Android.Gms.Maps
         {
         }
 
-        public void OnPause()
-        {
-        }
-
         /// <summary>The map is handed to the callback later, on the main thread, as Google's view does.</summary>
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
             if (map == null)
             {
                 map = new GoogleMap();
-                AndroidPhone.AddMap(map);
             }
             var ready = map;
             AndroidPhone.Post(() => callback.OnMapReady(ready));
@@ -66,28 +61,25 @@ namespace Android.Gms.Maps
     public sealed class CameraUpdate : Java.Lang.Object
     {
         internal LatLngBounds Bounds { get; set; }
-        internal int Padding { get; set; }
     }
 
     public static class CameraUpdateFactory
     {
         public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding)
         {
-            return new CameraUpdate { Bounds = bounds, Padding = padding };
+            return new CameraUpdate { Bounds = bounds };
         }
 
         public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int width, int height, int padding)
         {
-            return new CameraUpdate { Bounds = bounds, Padding = padding };
+            return new CameraUpdate { Bounds = bounds };
         }
     }
 
     public sealed class GoogleMap : Java.Lang.Object
     {
-        public const int MapTypeNone = 0;
         public const int MapTypeNormal = 1;
         public const int MapTypeSatellite = 2;
-        public const int MapTypeTerrain = 3;
         public const int MapTypeHybrid = 4;
 
         readonly List<Polyline> polylines = new List<Polyline>();
@@ -99,9 +91,6 @@ namespace Android.Gms.Maps
 
         /// <summary>A copy of where the camera is, as Google's map returns one.</summary>
         public CameraPosition CameraPosition => new CameraPosition(camera.Target, camera.Zoom, camera.Tilt, camera.Bearing);
-
-        /// <summary>The area the camera was last moved to show, or null.</summary>
-        public LatLngBounds CameraBounds { get; private set; }
 
         public IReadOnlyList<Polyline> Polylines => polylines.ToArray();
         public IReadOnlyList<Marker> Markers => markers.ToArray();
@@ -132,25 +121,17 @@ namespace Android.Gms.Maps
 
         public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
         {
-            CameraBounds = update.Bounds;
             camera = new CameraPosition(update.Bounds.Center, camera.Zoom, camera.Tilt, camera.Bearing);
             callback?.OnFinish();
         }
 
         public interface ICancelableCallback
         {
-            void OnCancel();
             void OnFinish();
         }
 
         public class CameraChangeEventArgs : EventArgs
         {
-            public CameraChangeEventArgs(CameraPosition position)
-            {
-                Position = position;
-            }
-
-            public CameraPosition Position { get; }
         }
     }
 }
@@ -287,12 +268,10 @@ namespace Android.Gms.Maps.Model
 
     public sealed class MarkerOptions : Java.Lang.Object
     {
-        internal LatLng Position;
         internal string Title;
 
         public MarkerOptions SetPosition(LatLng latlng)
         {
-            Position = latlng;
             return this;
         }
 
@@ -313,11 +292,9 @@ namespace Android.Gms.Maps.Model
         internal Marker(Android.Gms.Maps.GoogleMap map, MarkerOptions options)
         {
             this.map = map;
-            Position = options.Position;
             Title = options.Title;
         }
 
-        public LatLng Position { get; set; }
         public string Title { get; set; }
         public string Snippet { get; set; }
         /// <summary>Drawing only.</summary>

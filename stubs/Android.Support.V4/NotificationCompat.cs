@@ -13,12 +13,10 @@ namespace Android.Support.V4.App
 
             public Builder(Context context, string channelId)
             {
-                notification.ChannelId = channelId;
             }
 
             public Builder SetContentIntent(PendingIntent intent)
             {
-                notification.ContentIntent = intent;
                 return this;
             }
 
@@ -36,32 +34,20 @@ namespace Android.Support.V4.App
 
             public Builder SetAutoCancel(bool autoCancel)
             {
-                notification.AutoCancel = autoCancel;
                 return this;
             }
 
             public Builder SetSmallIcon(int icon)
             {
-                notification.SmallIcon = icon;
                 return this;
-            }
-
-            internal string BigText
-            {
-                set => notification.BigText = value;
             }
 
             public Notification Build()
             {
                 return new Notification
                 {
-                    ChannelId = notification.ChannelId,
                     Title = notification.Title,
-                    Text = notification.Text,
-                    BigText = notification.BigText,
-                    ContentIntent = notification.ContentIntent,
-                    SmallIcon = notification.SmallIcon,
-                    AutoCancel = notification.AutoCancel
+                    Text = notification.Text
                 };
             }
         }
@@ -77,7 +63,6 @@ namespace Android.Support.V4.App
 
             public BigTextStyle BigText(string text)
             {
-                builder.BigText = text;
                 return this;
             }
 

@@ -1,6 +1,6 @@
 // The device driver of the Android stand-in (not part of Android): the phone program drives the
 // app through it. It owns the one main thread, the activity stack with its lifecycle, the open
-// dialogs and what the app handed to the system (notifications, started intents, maps).
+// dialogs and what the app handed to the system (notifications, started intents).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,14 +28,11 @@ namespace Android.App
         static readonly List<object> dialogs = new List<object>();
         static readonly List<(int Id, string Title, string Text)> notifications = new List<(int, string, string)>();
         static readonly List<Intent> intents = new List<Intent>();
-        static readonly List<Android.Gms.Maps.GoogleMap> maps = new List<Android.Gms.Maps.GoogleMap>();
         static readonly NotificationManager notificationManager = new NotificationManager();
         static volatile bool online = true;
 
         /// <summary>The renderer made for each element of the shown pages.</summary>
         internal static readonly Dictionary<VisualElement, IVisualElementRenderer> Renderers = new Dictionary<VisualElement, IVisualElementRenderer>();
-
-        internal static Assembly AppAssembly { get; private set; }
 
         /// <summary>Unhandled exceptions of work run on the main thread or in a service.</summary>
         public static List<Exception> Errors { get; } = new List<Exception>();
@@ -197,7 +194,6 @@ namespace Android.App
         {
             Run(() =>
             {
-                AppAssembly = app;
                 var types = app.GetTypes();
                 var applicationType = types.Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
                 var application = (Application)Activator.CreateInstance(applicationType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
@@ -247,7 +243,6 @@ namespace Android.App
 
         static void Destroy(Activity activity)
         {
-            activity.IsFinishing = true;
             lock (activities)
                 activities.Remove(activity);
             activity.PerformDestroy();
@@ -274,7 +269,6 @@ namespace Android.App
                 }
                 if (!activity.IsStopped)
                     activity.PerformStop();
-                activity.IsFinishing = true;
                 activity.PerformDestroy();
             });
         }
@@ -390,21 +384,6 @@ namespace Android.App
 
         /// <summary>This device's registration with the notification hub (id and tags), or null.</summary>
         public static WindowsAzure.Messaging.Registration HubRegistration => WindowsAzure.Messaging.NotificationHub.Current;
-
-        public static IReadOnlyList<Android.Gms.Maps.GoogleMap> Maps
-        {
-            get
-            {
-                lock (maps)
-                    return maps.ToArray();
-            }
-        }
-
-        internal static void AddMap(Android.Gms.Maps.GoogleMap map)
-        {
-            lock (maps)
-                maps.Add(map);
-        }
 
         /// <summary>The dialog open now, if it is an alert.</summary>
         public static AlertArguments OpenAlert

@@ -44,19 +44,13 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
 
-        public string[] Actions { get; }
         public string[] Categories { get; set; }
     }
 
     public class Application : ContextWrapper
     {
-        public Application()
-        {
-        }
-
         public Application(IntPtr javaReference, JniHandleOwnership transfer)
         {
         }
@@ -81,7 +75,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityStarted(Activity activity);
             void OnActivityStopped(Activity activity);
         }
@@ -91,7 +84,6 @@ namespace Android.App
     {
         public Application Application => Application.Context as Application;
         public Intent Intent { get; set; }
-        public bool IsFinishing { get; internal set; }
 
         /// <summary>True between OnResume and OnPause.</summary>
         internal bool IsResumed { get; set; }
@@ -179,30 +171,18 @@ namespace Android.App
 
     public enum NotificationImportance
     {
-        None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
-        High = 4,
-        Max = 5
+        High = 4
     }
 
     public enum NotificationVisibility
     {
-        Secret = -1,
-        Private = 0,
         Public = 1
     }
 
     public class Notification : Java.Lang.Object
     {
-        public string ChannelId { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public string BigText { get; internal set; }
-        public PendingIntent ContentIntent { get; internal set; }
-        public int SmallIcon { get; internal set; }
-        public bool AutoCancel { get; internal set; }
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -210,25 +190,17 @@ namespace Android.App
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
             Id = id;
-            Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public NotificationVisibility LockscreenVisibility { get; set; }
-        public bool ShouldVibrate { get; private set; }
-        public bool ShouldShowLights { get; private set; }
 
         public void EnableVibration(bool vibration)
         {
-            ShouldVibrate = vibration;
         }
 
         public void EnableLights(bool lights)
         {
-            ShouldShowLights = lights;
         }
     }
 
@@ -259,11 +231,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000,
-        NoCreate = 0x20000000,
-        CancelCurrent = 0x10000000,
-        UpdateCurrent = 0x08000000,
-        Immutable = 0x04000000
+        UpdateCurrent = 0x08000000
     }
 
     public sealed class PendingIntent : Java.Lang.Object
@@ -286,8 +254,6 @@ namespace Android.App
     public enum Importance
     {
         Foreground = 100,
-        Visible = 200,
-        Service = 300,
         Background = 400,
         Empty = 500
     }

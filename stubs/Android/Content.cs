@@ -59,7 +59,6 @@ namespace Android.Content
     public enum ActivityFlags
     {
         SingleTop = 0x20000000,
-        NewTask = 0x10000000,
         ClearTop = 0x04000000
     }
 
@@ -74,13 +73,10 @@ namespace Android.Content
 
         public Intent(Context packageContext, Type type)
         {
-            Component = type;
         }
 
         public string Action { get; set; }
-        public Type Component { get; private set; }
         public global::Android.Net.Uri Data { get; private set; }
-        public ActivityFlags Flags { get; private set; }
         public Bundle Extras { get; private set; }
 
         public Intent SetData(global::Android.Net.Uri data)
@@ -91,7 +87,6 @@ namespace Android.Content
 
         public Intent AddFlags(ActivityFlags flags)
         {
-            Flags |= flags;
             return this;
         }
 
@@ -106,12 +101,6 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        public int Which { get; }
     }
 
     /// <summary>The app's Android/Properties/AndroidManifest.xml.</summary>
@@ -132,13 +121,10 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 1
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1
     }
 
@@ -151,7 +137,6 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
     }
 
@@ -162,7 +147,7 @@ namespace Android.Content.PM
         {
             if (packageName != AppManifest.Package)
                 throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = packageName, VersionName = AppManifest.VersionName };
+            return new PackageInfo { VersionName = AppManifest.VersionName };
         }
 
         public class NameNotFoundException : Exception

@@ -11,12 +11,6 @@ namespace Java.Lang
         {
         }
 
-        public Object(IntPtr handle, JniHandleOwnership transfer)
-        {
-        }
-
-        public IntPtr Handle => IntPtr.Zero;
-
         public void Dispose()
         {
             Dispose(true);

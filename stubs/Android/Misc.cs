@@ -35,9 +35,7 @@ namespace Android.Util
 {
     public enum ComplexUnitType
     {
-        Px = 0,
-        Dip = 1,
-        Sp = 2
+        Px = 0
     }
 
     public class DisplayMetrics : Java.Lang.Object

@@ -12,24 +12,19 @@ namespace Android.Views
 {
     public enum LayerType
     {
-        None = 0,
-        Software = 1,
-        Hardware = 2
+        Software = 1
     }
 
     public enum MotionEventActions
     {
         Down = 0,
         Up = 1,
-        Move = 2,
-        Cancel = 3,
-        Outside = 4
+        Cancel = 3
     }
 
     [Flags]
     public enum MetaState
     {
-        None = 0
     }
 
     public sealed class MotionEvent : Java.Lang.Object
@@ -90,18 +85,6 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
-        public virtual bool DispatchGenericMotionEvent(MotionEvent e)
-        {
-            var handler = GenericMotion;
-            if (handler != null)
-            {
-                var args = new GenericMotionEventArgs(true, e);
-                handler(this, args);
-                return args.Handled;
-            }
-            return false;
-        }
-
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             return false;
@@ -125,13 +108,6 @@ namespace Android.Views
 
         public class GenericMotionEventArgs : EventArgs
         {
-            public GenericMotionEventArgs(bool handled, MotionEvent e)
-            {
-                Handled = handled;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
             public MotionEvent Event { get; }
         }
     }
@@ -193,9 +169,6 @@ namespace Android.Views
         {
             bool OnDown(MotionEvent e);
             bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
-            void OnLongPress(MotionEvent e);
-            bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY);
-            void OnShowPress(MotionEvent e);
             bool OnSingleTapUp(MotionEvent e);
         }
 
@@ -203,9 +176,6 @@ namespace Android.Views
         {
             public virtual bool OnDown(MotionEvent e) => false;
             public virtual bool OnFling(MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) => false;
-            public virtual void OnLongPress(MotionEvent e) { }
-            public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) => false;
-            public virtual void OnShowPress(MotionEvent e) { }
             public virtual bool OnSingleTapUp(MotionEvent e) => false;
         }
     }

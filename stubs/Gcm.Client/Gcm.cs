@@ -63,10 +63,7 @@ namespace Gcm.Client
     {
         protected GcmServiceBase(params string[] senderIds)
         {
-            SenderIds = senderIds;
         }
-
-        public string[] SenderIds { get; }
 
         internal void HandleIntent(Intent intent) => OnHandleIntent(intent);
 

@@ -9,9 +9,7 @@ namespace Microsoft.IdentityModel.Clients.ActiveDirectory
 {
     public enum UserIdentifierType
     {
-        UniqueId,
-        OptionalDisplayableId,
-        RequiredDisplayableId
+        OptionalDisplayableId
     }
 
     public sealed class UserIdentifier
@@ -19,11 +17,9 @@ namespace Microsoft.IdentityModel.Clients.ActiveDirectory
         public UserIdentifier(string id, UserIdentifierType type)
         {
             Id = id;
-            Type = type;
         }
 
         public string Id { get; }
-        public UserIdentifierType Type { get; }
     }
 
     public interface IPlatformParameters
@@ -34,16 +30,12 @@ namespace Microsoft.IdentityModel.Clients.ActiveDirectory
     {
         public PlatformParameters(Activity callerActivity)
         {
-            CallerActivity = callerActivity;
         }
-
-        public Activity CallerActivity { get; }
     }
 
     public sealed class UserInfo
     {
         public string DisplayableId { get; internal set; }
-        public string UniqueId { get; internal set; }
     }
 
     public sealed class AuthenticationResult
@@ -110,7 +102,7 @@ namespace Microsoft.IdentityModel.Clients.ActiveDirectory
             return Task.FromResult(new AuthenticationResult
             {
                 AccessToken = item.AccessToken,
-                UserInfo = new UserInfo { DisplayableId = item.DisplayableId, UniqueId = Guid.NewGuid().ToString() }
+                UserInfo = new UserInfo { DisplayableId = item.DisplayableId }
             });
         }
     }

@@ -42,7 +42,6 @@ namespace Plugin.CurrentActivity
         public void OnActivityStarted(Activity activity) => Activity = activity;
         public void OnActivityDestroyed(Activity activity) { }
         public void OnActivityPaused(Activity activity) { }
-        public void OnActivitySaveInstanceState(Activity activity, Bundle outState) { }
         public void OnActivityStopped(Activity activity) { }
     }
 }

@@ -34,10 +34,7 @@ namespace WindowsAzure.Messaging
         public NotificationHub(string notificationHubPath, string connectionString, Context context)
         {
             path = notificationHubPath;
-            ConnectionString = connectionString;
         }
-
-        public string ConnectionString { get; }
 
         /// <summary>The device's registration with this hub, null until Register and after Unregister.</summary>
         internal static Registration Current { get; private set; }

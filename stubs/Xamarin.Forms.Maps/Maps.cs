@@ -27,11 +27,7 @@ namespace Xamarin.Forms.Maps
     {
         public Distance(double meters)
         {
-            Meters = meters;
         }
-
-        public double Meters { get; }
-        public double Kilometers => Meters / 1000.0;
 
         public static Distance FromKilometers(double kilometers)
         {
@@ -43,12 +39,7 @@ namespace Xamarin.Forms.Maps
     {
         public MapSpan(Position center, Distance radius)
         {
-            Center = center;
-            Radius = radius;
         }
-
-        public Position Center { get; }
-        public Distance Radius { get; }
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {
@@ -68,7 +59,6 @@ namespace Xamarin.Forms.Maps
 
         public Map(MapSpan region)
         {
-            VisibleRegion = region;
         }
 
         public MapType MapType
@@ -82,7 +72,5 @@ namespace Xamarin.Forms.Maps
             get { return (bool)GetValue(IsShowingUserProperty); }
             set { SetValue(IsShowingUserProperty, value); }
         }
-
-        public MapSpan VisibleRegion { get; private set; }
     }
 }

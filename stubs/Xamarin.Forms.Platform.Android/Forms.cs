@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android's start: Forms.Init installs the Android platform
 // services (main thread, timers, named sizes), the system resources and the renderers registered
-// with ExportRenderer/ExportCell/ExportImageSourceHandler.
+// with ExportRenderer.
 using System;
 using System.IO;
 using System.Reflection;
@@ -22,20 +22,6 @@ namespace Xamarin.Forms
         }
     }
 
-    public sealed class ExportCellAttribute : HandlerAttribute
-    {
-        public ExportCellAttribute(Type handler, Type target) : base(handler, target)
-        {
-        }
-    }
-
-    public sealed class ExportImageSourceHandlerAttribute : HandlerAttribute
-    {
-        public ExportImageSourceHandlerAttribute(Type handler, Type target) : base(handler, target)
-        {
-        }
-    }
-
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
@@ -51,7 +37,7 @@ namespace Xamarin.Forms
             Device.Info = new Platform.Android.AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.ResourcesProvider>();
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute), typeof(ExportImageSourceHandlerAttribute) });
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
     }
