@@ -49,8 +49,7 @@ namespace TalteLor.Approval.Xml
             using (var reader = new System.IO.StringReader(xml))
             using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
             {
-                if (deserializeObj.CanDeserialize(xmlReader))
-                    obj = deserializeObj.Deserialize(xmlReader);
+                obj = deserializeObj.Deserialize(xmlReader);
             }
 
             return obj;

@@ -249,17 +249,9 @@ namespace Android.Gms.Maps.Model
 
         /// <summary>
         /// A copy of the line's points, as Google's map hands out; adding to the copy leaves the
-        /// line as it is. Setting the property replaces them.
+        /// line as it is.
         /// </summary>
-        public IList<LatLng> Points
-        {
-            get => new List<LatLng>(points);
-            set
-            {
-                points.Clear();
-                points.AddRange(value);
-            }
-        }
+        public IList<LatLng> Points => new List<LatLng>(points);
 
         public bool Visible { get; set; }
 

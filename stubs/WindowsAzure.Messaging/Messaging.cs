@@ -15,25 +15,18 @@ namespace WindowsAzure.Messaging
 
     public class Registration : Java.Lang.Object
     {
-        internal Registration(string notificationHubPath, string registrationId, IEnumerable<string> tags)
+        internal Registration(IEnumerable<string> tags)
         {
-            NotificationHubPath = notificationHubPath;
-            RegistrationId = registrationId;
             Tags = new List<string>(tags ?? new string[0]);
         }
 
-        public string NotificationHubPath { get; }
-        public string RegistrationId { get; }
         public IList<string> Tags { get; }
     }
 
     public class NotificationHub : Java.Lang.Object
     {
-        readonly string path;
-
         public NotificationHub(string notificationHubPath, string connectionString, Context context)
         {
-            path = notificationHubPath;
         }
 
         /// <summary>The device's registration with this hub, null until Register and after Unregister.</summary>
@@ -41,7 +34,7 @@ namespace WindowsAzure.Messaging
 
         public Registration Register(string pnsHandle, params string[] tags)
         {
-            return Current = new Registration(path, pnsHandle, tags);
+            return Current = new Registration(tags);
         }
 
         public void Unregister()

@@ -35,8 +35,7 @@ namespace MileageBookApproval.Tests
             StartPhone();
         }
 
-        /// <summary>Starts the server stand-in alone on a free loopback port; the caller stops it.</summary>
-        public static Process StartServer(string home, out string serverAddress)
+        static Process StartServer(string home, out string serverAddress)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

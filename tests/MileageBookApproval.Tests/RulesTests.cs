@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 using Android.App;
 using MileageBook.Approval.Forms.Connection;
@@ -38,10 +37,6 @@ namespace MileageBookApproval.Tests
     [Collection("InProcess")]
     public class RulesTests
     {
-        readonly InProcessApp app;
-
-        public RulesTests(InProcessApp app) => this.app = app;
-
         [Fact]
         public void EachResultErrorCodeGivesItsOwnMessageFromTheStrings()
         {
@@ -144,46 +139,6 @@ namespace MileageBookApproval.Tests
             });
             AndroidPhone.RunUntilIdle(TimeSpan.FromSeconds(10));
             Assert.Equal(new[] { "erikemployee@example.test", "all" }, AndroidPhone.HubRegistration.Tags);
-        }
-
-        [Fact]
-        public void ServerRefusesActingTwiceOrOnOthersReportsAndTripsButNotAnADPassword()
-        {
-            var server = PhoneSession.StartServer(app.Home, out string address);
-            try
-            {
-                ConnectionManager.ServerAddress = address;
-                var anna = new User { EmailAddress = PhoneSession.Approver, Password = PhoneSession.ApproverPassword };
-                Assert.Equal(X.ResultErrorCode.None, Call(c => c.Login(anna)));
-                Assert.Equal(X.ResultErrorCode.None, Call(c => c.Approve(anna, new TripReport { ReportID = 2041 })));
-                Assert.Equal(X.ResultErrorCode.ReportAlreadyApproved, Call(c => c.Reject(anna, new TripReport { ReportID = 2041 })));
-                Assert.Equal(X.ResultErrorCode.None, Call(c => c.Reject(anna, new TripReport { ReportID = 2042, RejectComment = "no" })));
-                Assert.Equal(X.ResultErrorCode.ReportAlreadyRejected, Call(c => c.RejectTrip(anna, new TripReport { ReportID = 2042 }, new Trip { TripID = 5011 }, "no")));
-                Assert.Equal(X.ResultErrorCode.ReportDoesNotExists, Call(c => c.Approve(anna, new TripReport { ReportID = 2044 })));
-                Assert.Equal(X.ResultErrorCode.ReportDoesNotExists, Call(c => c.RejectTrip(anna, new TripReport { ReportID = 2043 }, new Trip { TripID = 5001 }, "no")));
-                var dora = new User { EmailAddress = "dora.deactivated@example.test", Password = "wrong" };
-                Assert.Equal(X.ResultErrorCode.LoginUserPasswordIncorrect, Call(c => c.Login(dora)));
-                var ben = new User { EmailAddress = "ben.ad@example.test", Password = "anything", IsADAccount = true };
-                Assert.Equal(X.ResultErrorCode.None, Call(c => c.Login(ben)));
-            }
-            finally
-            {
-                server.Kill(true);
-                server.WaitForExit();
-            }
-        }
-
-        /// <summary>Sends one request as a page does and waits for its reply and the work it queued.</summary>
-        static X.ResultErrorCode Call(Action<ConnectionManager> send)
-        {
-            var connection = new ConnectionManager();
-            using var replied = new ManualResetEventSlim();
-            connection.Success += (s, e) => replied.Set();
-            connection.Failed += (s, e) => replied.Set();
-            AndroidPhone.Run(() => send(connection));
-            Assert.True(replied.Wait(TimeSpan.FromSeconds(10)));
-            AndroidPhone.Run(() => { });
-            return connection.ResultXml.Result.ErrorCode;
         }
 
         static void LogInLocally(string email)

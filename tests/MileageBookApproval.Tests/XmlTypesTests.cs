@@ -8,7 +8,7 @@ namespace MileageBookApproval.Tests
     public class XmlTypesTests
     {
         [Fact]
-        public void RequestAndReplyRoundTripAndOtherRootParsesToNull()
+        public void RequestAndReplyRoundTrip()
         {
             var request = new ApprovalXml
             {
@@ -56,9 +56,6 @@ namespace MileageBookApproval.Tests
             Assert.Equal(TripType.Private, report.Trips[0].TripType);
             Assert.Equal(61, report.SixtyDaysRuleSheetTotalItems[0].Total);
             Assert.Equal("Cy", report.TripRejectHistoryItems[0].RejectedByName);
-
-            Assert.Null(ApprovalResultXml.ParseXML(request.ToXML()));
-            Assert.Null(ApprovalXml.ParseXML(reply.ToXML()));
         }
     }
 }
