@@ -28,6 +28,8 @@ namespace Android.Gms.Maps
     public class MapView : FrameLayout
     {
         GoogleMap map;
+        bool loaded;
+        readonly List<IOnMapReadyCallback> waiting = new List<IOnMapReadyCallback>();
 
         public MapView(Context context, GoogleMapOptions options) : base(context)
         {
@@ -41,12 +43,32 @@ namespace Android.Gms.Maps
         {
         }
 
-        /// <summary>The map is handed to the callback later, on the main thread, as Google's view does.</summary>
+        // Drawing only.
+        public void OnPause() { }
+        public void OnDestroy() { }
+
+        /// <summary>
+        /// The map is handed to the callback later, on the main thread, as Google's view does: the
+        /// first map loads in the background and is ready only after work already queued (such as
+        /// the view's first layout) has run; a loaded map comes on the next turn.
+        /// </summary>
         public void GetMapAsync(IOnMapReadyCallback callback)
         {
             if (map == null)
             {
                 map = new GoogleMap();
+                AndroidPhone.Post(() => AndroidPhone.Post(() =>
+                {
+                    loaded = true;
+                    foreach (var first in waiting)
+                        first.OnMapReady(map);
+                    waiting.Clear();
+                }));
+            }
+            if (!loaded)
+            {
+                waiting.Add(callback);
+                return;
             }
             var ready = map;
             AndroidPhone.Post(() => callback.OnMapReady(ready));
@@ -61,10 +83,16 @@ namespace Android.Gms.Maps
     public sealed class CameraUpdate : Java.Lang.Object
     {
         internal LatLngBounds Bounds { get; set; }
+        internal float? Zoom { get; set; }
     }
 
     public static class CameraUpdateFactory
     {
+        public static CameraUpdate ZoomTo(float zoom)
+        {
+            return new CameraUpdate { Zoom = zoom };
+        }
+
         public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding)
         {
             return new CameraUpdate { Bounds = bounds };
@@ -119,9 +147,14 @@ namespace Android.Gms.Maps
             markers.Clear();
         }
 
+        public void MoveCamera(CameraUpdate update)
+        {
+            camera = new CameraPosition(update.Bounds?.Center ?? camera.Target, update.Zoom ?? camera.Zoom, camera.Tilt, camera.Bearing);
+        }
+
         public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
         {
-            camera = new CameraPosition(update.Bounds.Center, camera.Zoom, camera.Tilt, camera.Bearing);
+            MoveCamera(update);
             callback?.OnFinish();
         }
 
@@ -238,7 +271,7 @@ namespace Android.Gms.Maps.Model
     public sealed class Polyline : Java.Lang.Object
     {
         readonly Android.Gms.Maps.GoogleMap map;
-        readonly List<LatLng> points;
+        List<LatLng> points;
 
         internal Polyline(Android.Gms.Maps.GoogleMap map, PolylineOptions options)
         {
@@ -249,9 +282,13 @@ namespace Android.Gms.Maps.Model
 
         /// <summary>
         /// A copy of the line's points, as Google's map hands out; adding to the copy leaves the
-        /// line as it is.
+        /// line as it is until the list is set back.
         /// </summary>
-        public IList<LatLng> Points => new List<LatLng>(points);
+        public IList<LatLng> Points
+        {
+            get => new List<LatLng>(points);
+            set => points = new List<LatLng>(value);
+        }
 
         public bool Visible { get; set; }
 

@@ -44,9 +44,14 @@ namespace Android.Content
             AndroidPhone.StartActivity(type, new Intent(this, type));
         }
 
-        /// <summary>An intent for another app (a link, the store): it is recorded.</summary>
+        /// <summary>
+        /// An intent for another app (a link, the store): it is recorded. As on Android, a context
+        /// that is not an activity starts one only in a new task.
+        /// </summary>
         public virtual void StartActivity(Intent intent)
         {
+            if (!(this is Activity) && (intent.Flags & ActivityFlags.NewTask) == 0)
+                throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
             AndroidPhone.RecordIntent(intent);
         }
     }
@@ -59,7 +64,8 @@ namespace Android.Content
     public enum ActivityFlags
     {
         SingleTop = 0x20000000,
-        ClearTop = 0x04000000
+        ClearTop = 0x04000000,
+        NewTask = 0x10000000
     }
 
     public class Intent : Java.Lang.Object
@@ -78,6 +84,7 @@ namespace Android.Content
         public string Action { get; set; }
         public global::Android.Net.Uri Data { get; private set; }
         public Bundle Extras { get; private set; }
+        public ActivityFlags Flags { get; set; }
 
         public Intent SetData(global::Android.Net.Uri data)
         {
@@ -87,6 +94,7 @@ namespace Android.Content
 
         public Intent AddFlags(ActivityFlags flags)
         {
+            Flags |= flags;
             return this;
         }
 

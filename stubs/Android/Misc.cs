@@ -1,5 +1,5 @@
-// Stands in for Mono.Android's Android.Graphics (Color, Paint), Android.Util (display metrics),
-// Android.Net (Uri) and Android.Webkit (WebView).
+// Stands in for Mono.Android's Android.Graphics (Color, Paint), Android.Util (display metrics, runtime
+// exception), Android.Net (Uri) and Android.Webkit (WebView).
 using Android.Content;
 
 namespace Android.Graphics
@@ -33,6 +33,13 @@ namespace Android.Graphics
 
 namespace Android.Util
 {
+    public class AndroidRuntimeException : System.Exception
+    {
+        public AndroidRuntimeException(string message) : base(message)
+        {
+        }
+    }
+
     public enum ComplexUnitType
     {
         Px = 0

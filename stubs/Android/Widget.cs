@@ -49,11 +49,19 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>What gives a list view its rows.</summary>
+    public interface IListAdapter
+    {
+    }
+
     public class ListView : ViewGroup
     {
         public ListView(Context context) : base(context)
         {
         }
+
+        /// <summary>A list view without an adapter shows no rows.</summary>
+        public IListAdapter Adapter { get; set; }
 
         // Drawing only: these change nothing a job reads.
         public void SetHeaderDividersEnabled(bool headerDividersEnabled) { }

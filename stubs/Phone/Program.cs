@@ -233,9 +233,14 @@ namespace Phone
             public int Index;
         }
 
-        /// <summary>The rows of a list, each cell made from its template with its item.</summary>
+        /// <summary>
+        /// The rows of a list, each cell made from its template with its item; as on Android, none
+        /// unless the list's native list view has an adapter.
+        /// </summary>
         static IEnumerable<Row> Rows(ListView listView)
         {
+            if ((AndroidPhone.GetRenderer(listView) as ViewRenderer<ListView, Android.Widget.ListView>)?.Control?.Adapter == null)
+                yield break;
             var items = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
             if (!listView.IsGroupingEnabled)
             {

@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel;
 using Android.Views;
 using AButton = Android.Widget.Button;
+using AListView = Android.Widget.ListView;
 using AColor = Android.Graphics.Color;
 using AContext = Android.Content.Context;
 using AProgressBar = Android.Widget.ProgressBar;
@@ -209,6 +210,27 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         protected override AWebView CreateNativeControl() => new AWebView(Context);
+    }
+
+    /// <summary>The list's native list view, whose adapter gives it the rows of the element's items.</summary>
+    public class ListViewRenderer : ViewRenderer<ListView, AListView>
+    {
+        public ListViewRenderer(AContext context) : base(context)
+        {
+        }
+
+        protected override AListView CreateNativeControl() => new AListView(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Control.Adapter = new ListViewAdapter();
+        }
+
+        sealed class ListViewAdapter : Java.Lang.Object, global::Android.Widget.IListAdapter
+        {
+        }
     }
 
     public class CellRenderer : IRegisterable

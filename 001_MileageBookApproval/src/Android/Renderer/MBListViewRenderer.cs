@@ -11,7 +11,7 @@ using Android.Content;
 namespace MileageBook.Approval.Android.Renderer
 {
     public class MBListViewRenderer :
-                     Xamarin.Forms.Platform.Android.ViewRenderer<Xamarin.Forms.ListView, global::Android.Views.View>
+                     Xamarin.Forms.Platform.Android.ListViewRenderer
     {
         Context localContext = null;
 
@@ -35,11 +35,8 @@ namespace MileageBook.Approval.Android.Renderer
             // Configure the control
             if (e.NewElement != null)
             {
-                // Replaces the default list control with a plain Android ListView each time a new
-                // element is attached.
-                var view = new global::Android.Widget.ListView(localContext);
-                SetNativeControl(view);
-                  // Must come after SetNativeControl, because Control is null until then.
+                // Configures the list control that the base renderer made, with its adapter.
+                  // Must come after base.OnElementChanged, because Control is null until then.
                   DisableHeaderDividers();
             }
         }

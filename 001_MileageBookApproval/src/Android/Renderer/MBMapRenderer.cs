@@ -94,12 +94,21 @@ namespace MileageBook.Approval.Android.Renderer
 
             if (map != null)
             {
-                map.CameraPosition.Zoom = 13;
+                // CameraPosition is a copy; the zoom is applied by moving the camera.
+                map.MoveCamera(CameraUpdateFactory.ZoomTo(13));
                 map.MyLocationEnabled = false;
                 map.UiSettings.ZoomControlsEnabled = false;
             }
             //This is an important line
             map_view.OnResume();        
+
+            // A first layout that came before the map was ready drew nothing: draw the route now.
+            if (!layoutUpdate)
+            {
+                InitMapLine();
+                BulkUpdateMapLine(FormsMap.RoutePositions);
+                PlotRoute();
+            }
         }
 
         /// <summary>
@@ -184,15 +193,18 @@ namespace MileageBook.Approval.Android.Renderer
                 markerEnd = AddMarker(positions[lastposition], LocalizationManager.GetString("TripStopPosition"), FormsMap.Trip.ToAddress);
                 int currpos = 0;
                 int prevpos = -1;
+                // Points hands out a copy of the line's points, so the line gets the list back.
+                IList<LatLng> points = mapLine.Points;
 
                 foreach (var position in positions)
                 {
                     LatLng latlng = Convert(position);
-                    mapLine.Points.Add(latlng);
+                    points.Add(latlng);
                     bounds.Include(latlng);
                     prevpos = currpos;
                     currpos++;
                 }
+                mapLine.Points = points;
                 // With exactly one point, that point is included again, so the bounds hold just
                 // that point.
                 if (currpos==1)
@@ -289,6 +301,17 @@ namespace MileageBook.Approval.Android.Renderer
             {
                 InitMapLine();
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            // The map view's lifecycle ends with the renderer's.
+            if (disposing && map_view != null)
+            {
+                map_view.OnPause();
+                map_view.OnDestroy();
+            }
+            base.Dispose(disposing);
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)

@@ -11,6 +11,8 @@ namespace MileageBook.Approval.Android.Utilities
         {
             var intent = new Intent(Intent.ActionView);
             intent.SetData(global::Android.Net.Uri.Parse("market://details?id=com.DorleRa.MileageBook.Android"));
+            // Started from the application context, not an activity, so it needs a task of its own.
+            intent.AddFlags(ActivityFlags.NewTask);
 
             try
             {
@@ -22,6 +24,7 @@ namespace MileageBook.Approval.Android.Utilities
             {
                 intent = new Intent(Intent.ActionView);
                 intent.SetData(global::Android.Net.Uri.Parse("http://play.google.com/store/apps/details?id=com.DorleRa.MileageBook.Android"));
+                intent.AddFlags(ActivityFlags.NewTask);
                 CrossCurrentActivity.Current.AppContext.StartActivity(intent);
             }
         }
