@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using SQLite;
+using MileageBook.Approval.Forms.Data;
 using TalteLor.Approval.Xml;
 using Xunit;
 
@@ -67,6 +68,13 @@ namespace MileageBookApproval.Tests
             Assert.Equal(2, rows.Length);
             Assert.DoesNotContain(rows, r => r.Contains("Erik Employee | 03/01/2026"));
             Assert.Equal(ResultErrorCode.ReportAlreadyApproved, phone.Call("ApprovalApprove", 2041).Result.ErrorCode);
+
+            // Rejected on another phone meanwhile: the server refuses, and the report stays waiting here.
+            phone.Call("ApprovalReject", 2042);
+            phone.Send("tap Approve 1");
+            Assert.Contains("dialog: Error | ", phone.Send("answer Approve"));
+            using var db = new SQLiteConnection(Path.Combine(phone.Home, "Documents", "MileagebookApprovalDB.sqlite"));
+            Assert.Equal((int)ApprovalState.Waiting, db.ExecuteScalar<int>("SELECT StateRaw FROM TripReport WHERE ReportID = 2042"));
         }
 
         [Fact]
@@ -84,6 +92,15 @@ namespace MileageBookApproval.Tests
             Assert.Equal(ResultErrorCode.ReportAlreadyRejected, phone.Call("ApprovalReject", 2042).Result.ErrorCode);
             using var db = new SQLiteConnection(Path.Combine(phone.Home, "Documents", "MileagebookApprovalDB.sqlite"));
             Assert.Equal("Too many trips to Hillerød", db.ExecuteScalar<string>("SELECT RejectComment FROM TripReport WHERE ReportID = 2042"));
+
+            // Approved on another phone meanwhile: the server refuses, and after cancelling the report stays waiting here.
+            phone.Call("ApprovalApprove", 2041);
+            phone.Send("tap Reject 1");
+            phone.Send("type Not needed");
+            Assert.Contains("dialog: Error | ", phone.Send("tap Reject"));
+            phone.Send("answer OK");
+            phone.Send("tap Cancel");
+            Assert.Equal((int)ApprovalState.Waiting, db.ExecuteScalar<int>("SELECT StateRaw FROM TripReport WHERE ReportID = 2041"));
         }
     }
 }

@@ -49,12 +49,24 @@ namespace MileageBookApproval.Tests
             using var phone = new PhoneSession();
             phone.Login();
             phone.Send("pick 144.3 km");
+            // Without network nothing is sent, so nothing is rejected, here or after withdrawing below.
+            phone.Send("offline");
+            phone.Send("tap Reject 2");
+            phone.Send("type Wrong route");
+            Assert.Contains("dialog: Connection failed | There is no network connection.", phone.Send("tap Reject"));
+            phone.Send("answer OK");
+            Assert.DoesNotContain("Rejected", phone.Send("tap Cancel"));
+            phone.Send("online");
             phone.Send("tap Reject 2");
             phone.Send("type Wrong route");
             Assert.Contains("Return from Roskilde | Project: | P-1042 | Notes: | Rejected | Wrong route | Distance | 35.3 km | [Undo reject]", phone.Send("tap Reject"));
             // A restart logs in again, and the login reply replaces the stored reports with the server's.
             phone.RestartPhone();
             Assert.Contains("Rejected | Wrong route | Distance | 35.3 km | [Undo reject]", phone.Send("pick 144.3 km"));
+            phone.Send("offline");
+            phone.Send("tap Undo reject");
+            Assert.Contains("Rejected | Wrong route | Distance | 35.3 km | [Undo reject]", phone.Send("answer OK"));
+            phone.Send("online");
             Assert.DoesNotContain("Wrong route", phone.Send("tap Undo reject"));
             phone.RestartPhone();
             Assert.DoesNotContain("Rejected", phone.Send("pick 144.3 km"));

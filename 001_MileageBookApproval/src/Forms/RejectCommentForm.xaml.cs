@@ -161,14 +161,6 @@ namespace MileageBook.Approval.Forms
                 {
                     TrackerManager.Track("Trip rejected", "TripID", this.Trip.TripID.ToString());
 
-                    // Reject trip
-                    TripRejectHistory.UpdateOrCreate(Trip.TripID, (int)Report.ReportID, reasonEditor.Text);
-
-                    // Force new calculation of is rejected since tripReportHistory has changed.
-                    Trip.ForceIsRejectedChanged();
-                    // Update trip size since the new is rejected will have affected the size.
-                    TripCell.ForceUpdateSize();
-
                     BeginRejectTripConnect(Trip, reasonEditor.Text);
                 }
             };
@@ -320,12 +312,9 @@ namespace MileageBook.Approval.Forms
             cm.Success += Connection_Success;
             cm.Failed += Connection_Failed;
 
-            // The report is marked rejected and saved locally before the request is sent.
-            Report.State = ApprovalState.Rejected;
+            // The request sends the report's comment; the report is marked rejected and saved
+            // locally only once the server has recorded the rejection.
             Report.RejectComment = reason;
-
-            // Update DB with changes
-            Report.Update();
 
             cm.Reject(GetUser(), Report);
         }
@@ -359,6 +348,25 @@ namespace MileageBook.Approval.Forms
 
             if (cm.ResultXml.Result.Success)
 			{
+                if (rejectType == RejectType.Report)
+                {
+                    Report.State = ApprovalState.Rejected;
+
+                    // Update DB with changes
+                    Report.Update();
+                }
+                else
+                {
+                    // Reject trip
+                    TripRejectHistory.UpdateOrCreate(Trip.TripID, (int)Report.ReportID, reasonEditor.Text);
+
+                    // Force new calculation of is rejected since tripReportHistory has changed.
+                    Trip.ForceIsRejectedChanged();
+                    // Update trip size since the new is rejected will have affected the size. The
+                    // form opened from a trip's own page has no cell.
+                    TripCell?.ForceUpdateSize();
+                }
+
                 // DoNavigateBack is async void, so the spinner is hidden without waiting for the
                 // navigation to finish.
                 DoNavigateBack();

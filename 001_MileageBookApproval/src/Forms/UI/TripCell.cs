@@ -481,16 +481,8 @@ namespace MileageBook.Approval.Forms.UI
             // otherwise it opens the form for entering a reject comment.
             if(trip.IsRejected)
             {
-                // The local reject record is deleted before the server is contacted, so the cell
-                // shows the trip as not rejected even if the later request fails or no network is
-                // available.
-                TripRejectHistory.Get(trip.TripID, (int)TripReport.ReportID).Delete();
-                // Raises the change notification by hand so bindings such as ShowRejectHistory and
-                // RejectButtonText re-read their values after the record is gone.
-                trip.ForceIsRejectedChanged();
-                // The reject box and reason rows change visibility, so the cell must be asked to
-                // re-measure or the list keeps the old row height.
-                ForceUpdateSize();
+                // The local reject record is deleted only once the server has withdrawn the
+                // rejection (see Connection_Success).
                 BeginRejectTripCancelConnect(trip);
             }
             else
@@ -526,7 +518,7 @@ namespace MileageBook.Approval.Forms.UI
 
         /// <summary>
         /// Sends the withdrawal of a rejection to the server; with no network it only shows an
-        /// alert and returns, leaving the local record already deleted.
+        /// alert and returns, leaving the local record as it is.
         /// </summary>
         private void BeginRejectTripCancelConnect(Trip trip)
         {
@@ -571,6 +563,17 @@ namespace MileageBook.Approval.Forms.UI
                 if (!cm.ResultXml.Result.Success)
                 {
                     TripsForm.DisplayAlert(LocalizationManager.GetString("ErrorCaption"), ConnectionManager.FromResultErrorCode(cm.ResultXml.Result.ErrorCode), LocalizationManager.GetString("ErrorButton"));
+                }
+                else
+                {
+                    Trip trip = (Trip)BindingContext;
+                    TripRejectHistory.Get(trip.TripID, (int)TripReport.ReportID).Delete();
+                    // Raises the change notification by hand so bindings such as ShowRejectHistory and
+                    // RejectButtonText re-read their values after the record is gone.
+                    trip.ForceIsRejectedChanged();
+                    // The reject box and reason rows change visibility, so the cell must be asked to
+                    // re-measure or the list keeps the old row height.
+                    ForceUpdateSize();
                 }
             });
         }

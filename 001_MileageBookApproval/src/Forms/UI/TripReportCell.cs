@@ -296,8 +296,6 @@ namespace MileageBook.Approval.Forms.UI
 			// unsubscribed, so this cell is kept alive for as long as the manager is.
 			cm.Success += Connection_Success;
 			cm.Failed += Connection_Failed;
-			((TripReport)BindingContext).State = ApprovalState.Approved;
-			((TripReport)BindingContext).Update();
 			cm.Approve(GetUser(), (TripReport)BindingContext);
 		}
 
@@ -333,6 +331,8 @@ namespace MileageBook.Approval.Forms.UI
 			// the alert.
 			if (cm.ResultXml.Result.Success)
 			{
+				((TripReport)BindingContext).State = ApprovalState.Approved;
+				((TripReport)BindingContext).Update();
 				ShowActivityIndicator = false;
 				ReportsForm.UpdateReportList();
 			}
