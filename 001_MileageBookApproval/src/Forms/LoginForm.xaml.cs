@@ -233,11 +233,13 @@ namespace MileageBook.Approval.Forms
             if (MileageBookApprovalApp.App.AppStorage.CurrentUserID != 0)
             {
                 User user = User.GetUser(MileageBookApprovalApp.App.AppStorage.CurrentUserID);
+                if (user != null)
+                {
+                    emailEntry.Text = user.EmailAddress;
+                    passwordEntry.Text = user.Password;
 
-                emailEntry.Text = user.EmailAddress;
-                passwordEntry.Text = user.Password;
-
-                BeginLogin();
+                    BeginLogin();
+                }
             }
             else if (MileageBookApprovalApp.App.AppStorage.LastLoggedInUserID != 0)
             {

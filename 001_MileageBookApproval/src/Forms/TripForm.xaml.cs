@@ -407,6 +407,7 @@ namespace MileageBook.Approval.Forms
 			}
 			else
 			{
+				odometerHeader.IsVisible = false;
 				timeGrid.IsVisible = false;
 			}
 
@@ -458,13 +459,16 @@ namespace MileageBook.Approval.Forms
 			MakeBinding(stopTime, IsVisibleProperty, null, "UseTime");
 
 			// Hides the odometer header, the grid and each odometer row when the trip does not use
-			// the odometer.
-			MakeBinding(odometerHeader, IsVisibleProperty, Trip, "UseOdometer");
-			MakeBinding(timeGrid, IsVisibleProperty, Trip, "UseOdometer");
-			MakeBinding(odometerStartLabel, IsVisibleProperty, Trip, "UseOdometer");
-			MakeBinding(odometerStartText, IsVisibleProperty, null, "UseOdometer");
-			MakeBinding(odometerEndLabel, IsVisibleProperty, Trip, "UseOdometer");
-			MakeBinding(odometerEndText, IsVisibleProperty, null, "UseOdometer");
+			// the odometer; with the odometer setting off they stay hidden.
+			if (App.Settings.UseOdometer)
+			{
+				MakeBinding(odometerHeader, IsVisibleProperty, Trip, "UseOdometer");
+				MakeBinding(timeGrid, IsVisibleProperty, Trip, "UseOdometer");
+				MakeBinding(odometerStartLabel, IsVisibleProperty, Trip, "UseOdometer");
+				MakeBinding(odometerStartText, IsVisibleProperty, null, "UseOdometer");
+				MakeBinding(odometerEndLabel, IsVisibleProperty, Trip, "UseOdometer");
+				MakeBinding(odometerEndText, IsVisibleProperty, null, "UseOdometer");
+			}
 
 			// Hides the ID caption and value when the trip has no ID field.
 			MakeBinding(locationField, IsVisibleProperty, Trip, "UseIDField");
@@ -543,7 +547,11 @@ namespace MileageBook.Approval.Forms
 		/// </summary>
 		public async void GoBack()
 		{
+			if (isNavigating)
+				return;
+			isNavigating = true;
 			await this.NavigateBack();
+			isNavigating = false;
 		}
 
 		#endregion

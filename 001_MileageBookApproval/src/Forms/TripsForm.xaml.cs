@@ -224,8 +224,15 @@ namespace MileageBook.Approval.Forms
 
         public async void GoBack() 
         {
+            if (isNavigating)
+            {
+                return;
+            }
+
             if (mapView != null) mapView.ClearRoute = true;
+            isNavigating = true;
             await this.NavigateBack();
+            isNavigating = false;
         }
 
         /// <summary>

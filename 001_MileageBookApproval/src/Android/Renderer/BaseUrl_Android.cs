@@ -9,7 +9,7 @@ namespace MileageBook.Approval.Android.Renderer
     {
         public string Get()
         {
-            return "file:///android_assets/";
+            return "file:///android_asset/";
         }
     }
 }

@@ -19,9 +19,9 @@ namespace MileageBook.Approval.Android.Utilities
 			// this is back flipped in the app startup as CrossCurrentActivity comes null
 			if (CrossCurrentActivity.Current.AppContext != null)
 			{
-				// The version name comes from the current Activity's PackageManager but uses the
-				// AppContext's package name, so Activity must be non-null here as well.
-				app_Version = CrossCurrentActivity.Current.Activity.PackageManager
+				// The AppContext's PackageManager, so no Activity is needed (none is current at
+				// startup or in the background).
+				app_Version = CrossCurrentActivity.Current.AppContext.PackageManager
 											  .GetPackageInfo(CrossCurrentActivity.Current.AppContext.PackageName, 0)
 											  .VersionName;
 

@@ -203,11 +203,14 @@ namespace MileageBook.Approval.Forms.Data
         public override void Delete()
         {
             // Child rows are removed before base.Delete removes the report row itself, so no trips
-            // or history are left pointing at a missing report.
-            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM TripRejectHistory WHERE TripRejectHistory.UserID == " + App.AppStorage.CurrentUserID + " AND TripRejectHistory.ReportID == " + this.ID);
-            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM SixtyDaysRuleSheetTotalItem WHERE SixtyDaysRuleSheetTotalItem.UserID == " + App.AppStorage.CurrentUserID + " AND SixtyDaysRuleSheetTotalItem.ReportID == " + this.ID);
-            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM TripCoordinate WHERE TripCoordinate.UserID == " + App.AppStorage.CurrentUserID );
-            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM Trip WHERE Trip.UserID == " + App.AppStorage.CurrentUserID + " AND Trip.ReportID == " + this.ID);
+            // or history are left pointing at a missing report. They are keyed by the server's
+            // ReportID, and the coordinates by the UniqueID of this report's trips.
+            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM TripRejectHistory WHERE TripRejectHistory.UserID == " + App.AppStorage.CurrentUserID + " AND TripRejectHistory.ReportID == " + this.ReportID);
+            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM SixtyDaysRuleSheetTotalItem WHERE SixtyDaysRuleSheetTotalItem.UserID == " + App.AppStorage.CurrentUserID + " AND SixtyDaysRuleSheetTotalItem.ReportID == " + this.ReportID);
+            foreach (var trip in this.Trips)
+                foreach (var coordinate in TripCoordinate.GetTripCoordinates(trip.UniqueID))
+                    coordinate.Delete();
+            ApprovalDataContext.ExecuteDeleteFromStatement("DELETE FROM Trip WHERE Trip.UserID == " + App.AppStorage.CurrentUserID + " AND Trip.ReportID == " + this.ReportID);
             base.Delete();
         }
 
