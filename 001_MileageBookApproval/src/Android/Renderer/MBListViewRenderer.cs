@@ -13,11 +13,8 @@ namespace MileageBook.Approval.Android.Renderer
     public class MBListViewRenderer :
                      Xamarin.Forms.Platform.Android.ListViewRenderer
     {
-        Context localContext = null;
-
         public MBListViewRenderer(Context context) : base(context)
         {
-            localContext = context;
         }
 
         void DisableHeaderDividers()
