@@ -28,7 +28,7 @@ namespace TalteLor.Approval.Xml
         public List<TripReport> Reports { get; set; }
 
         /// <summary>
-        /// Returns null if the document parses but yields a different type.
+        /// Throws if the document is not an ApprovalResult.
         /// </summary>
         public static ApprovalResultXml ParseXML(string xml)
         {

@@ -17,7 +17,7 @@ namespace TalteLor.Approval.Xml
         public Device Device { get; set; }
 
         /// <summary>
-        /// Typed wrapper over the shared parser; null on type mismatch.
+        /// Typed wrapper over the shared parser; throws if the document is not an Approval.
         /// </summary>
         public static ApprovalXml ParseXML(string xml)
         {

@@ -21,8 +21,8 @@ namespace TalteLor.Approval.Xml
                 ns.Add("", "");
 
                 // Uses the runtime type, so subclasses serialize under their own root.
-                var serializeObj = new XmlSerializer(this.GetType());
-                serializeObj.Serialize(memoryStream, this, ns);
+                var serializer = new XmlSerializer(this.GetType());
+                serializer.Serialize(memoryStream, this, ns);
 
                 // Rewind after writing, or ReadToEnd returns an empty string.
                 memoryStream.Position = 0;
@@ -38,21 +38,18 @@ namespace TalteLor.Approval.Xml
 
         internal static object ParseXML(string xml, Type objectType)
         {
-            object obj = null;
-
-            var ns = new XmlSerializerNamespaces();
-            ns.Add("", "");
+            object result = null;
 
             // A new serializer is built on every call; nothing is cached.
-            var deserializeObj = new XmlSerializer(objectType, "");
+            var serializer = new XmlSerializer(objectType, "");
 
             using (var reader = new System.IO.StringReader(xml))
             using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
             {
-                obj = deserializeObj.Deserialize(xmlReader);
+                result = serializer.Deserialize(xmlReader);
             }
 
-            return obj;
+            return result;
         }
     }
 }

@@ -86,8 +86,7 @@ namespace MileageBook.Approval.Forms.Data
 		{
 			try
 			{
-                int dbVersion = App.AppStorage.Version;
-                return ((Data.AppStorage.CurrentVersion != dbVersion));
+                return Data.AppStorage.CurrentVersion != App.AppStorage.Version;
 			}
 			catch
 			{

@@ -77,23 +77,20 @@ namespace MileageBook.Approval.Forms.Data
 
         public virtual void Update()
         {
-            var Connection = ApprovalDataContext.Connection;
-            Connection.Update(this);
+            ApprovalDataContext.Connection.Update(this);
             ApprovalDataContext.CloseConnection();
         }
 
         public virtual void Insert()
         {
-            var Connection = ApprovalDataContext.Connection;
             // SQLite-net writes the generated key back into ID here, which raises both ID events.
-            Connection.Insert(this);
+            ApprovalDataContext.Connection.Insert(this);
             ApprovalDataContext.CloseConnection();
         }
 
         public virtual void Delete()
         {
-            var Connection = ApprovalDataContext.Connection;
-            Connection.Delete(this);
+            ApprovalDataContext.Connection.Delete(this);
             ApprovalDataContext.CloseConnection();
         }
     }

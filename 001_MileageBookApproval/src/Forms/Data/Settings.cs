@@ -269,11 +269,9 @@ namespace MileageBook.Approval.Forms.Data
 		{
 			get
 			{
-				bool faceIDAvailable = DeviceInfo.SupportsFaceRecognition();
-
 				// has not asked for face data yet
 				// not a special account
-                return faceIDAvailable &&
+                return DeviceInfo.SupportsFaceRecognition() &&
                         App.Settings.UseFingerprintLogin == FingerprintLoginType.NotSet &&
                         User.GetFingerprintUser() == null &&
                         !App.AppStorage.LoggedInUser.EmailAddress.ToLower().Contains("appstoreapprovalreview") &&

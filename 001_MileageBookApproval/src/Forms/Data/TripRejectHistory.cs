@@ -34,7 +34,7 @@ namespace MileageBook.Approval.Forms.Data
         }
 
         /// <summary>
-        /// The approver's own rejection, stored before the server is told.
+        /// The approver's own rejection, stored once the server has it.
         /// </summary>
         public static void UpdateOrCreate(int tripID, int reportID, string reason)
         {

@@ -730,8 +730,7 @@ namespace MileageBook.Approval.Forms.Data
             {
                 foreach (var xmlRejectedTrip in xmlReport.TripRejectHistoryItems)
                 {
-                    // A create call is made for every history item on every import. Whether
-                    // repeats turn into duplicate rows depends on TripRejectHistory.CreateFromXml.
+                    // A history item sent again updates its stored row.
                     TripRejectHistory.CreateFromXml(xmlRejectedTrip);
                 }
             }
@@ -739,8 +738,7 @@ namespace MileageBook.Approval.Forms.Data
             {
                 foreach (var xmlSixtyDaysRuleSheetTotalItem in xmlReport.SixtyDaysRuleSheetTotalItems)
                 {
-                    // The same applies here: each import calls CreateFromXml once for every total
-                    // item.
+                    // A total item sent again updates its stored row.
                     SixtyDaysRuleSheetTotalItem.CreateFromXml(xmlSixtyDaysRuleSheetTotalItem);
                 }
             }
