@@ -50,11 +50,11 @@ namespace MileageBook.Approval.Android
         /// Checks the device and the manifest before registering; GcmClient answers through
         /// OnRegistered.
         /// </summary>
-        public static void Register(Context Context)
+        public static void Register(Context context)
         {
-			GcmClient.CheckDevice(Context);
-			GcmClient.CheckManifest(Context);
-			GcmClient.Register(Context, NotificationGcmBoardcastReceiver.SENDER_IDS);
+			GcmClient.CheckDevice(context);
+			GcmClient.CheckManifest(context);
+			GcmClient.Register(context, NotificationGcmBoardcastReceiver.SENDER_IDS);
 		}
 
 		public NotificationService() : base(NotificationGcmBoardcastReceiver.SENDER_IDS)
@@ -66,11 +66,11 @@ namespace MileageBook.Approval.Android
 		{
             // Registers under two tags: the signed-in user's email with spaces removed, and "all".
             // LoggedInUser has to be set before registration finishes.
-            string[] tag = new string[2] {App.AppStorage.LoggedInUser.EmailAddress.Replace(" ", ""), "all" };
+            string[] tags = new string[2] {App.AppStorage.LoggedInUser.EmailAddress.Replace(" ", ""), "all" };
 
             if (hub != null)
             {
-                hub.Register(registrationId, tag);
+                hub.Register(registrationId, tags);
             }
 
         }
@@ -85,36 +85,33 @@ namespace MileageBook.Approval.Android
 
         /// <summary>
         /// A "msg" of the form "key.value" is formatted as the localized text for key with value
-        /// put in as {0}, and value becomes the path. For example "claimApproved.42" gives path
-        /// "42".
+        /// put in as {0}. For example "claimApproved.42" puts in "42".
         /// </summary>
         protected override void OnMessage(Context context, global::Android.Content.Intent intent)
 		{
 			if ((intent != null) && (intent.Extras != null))
 			{
 				var keys = intent.Extras.KeySet();
-                var mssgText = "";
-                var path = "";
+                var messageText = "";
                 var lockey = "";
 
                 if (keys.Contains("msg"))
                 {
-                    mssgText = intent.Extras.GetString("msg");
-                    lockey = mssgText.Split('.')[0];
+                    messageText = intent.Extras.GetString("msg");
+                    lockey = messageText.Split('.')[0];
 
                     var localizedService = new MileageBook.Approval.Android.Utilities.LocalizedString_Android();
 
-                    if (mssgText.Contains("."))
+                    if (messageText.Contains("."))
                     {
-                        // Only the first two parts are used, so "a.b.c" keeps path "b" and drops
+                        // Only the first two parts are used, so "a.b.c" puts in "b" and drops
                         // "c".
-                        string[] mssgPathParts = mssgText.Split('.');
+                        string[] messageParts = messageText.Split('.');
 
-                        mssgText = string.Format(localizedService.GetString(mssgPathParts[0]), mssgPathParts[1]);
-                        path = mssgPathParts[1];
+                        messageText = string.Format(localizedService.GetString(messageParts[0]), messageParts[1]);
                     }
                     else
-                        mssgText = string.Format(localizedService.GetString(mssgText));
+                        messageText = string.Format(localizedService.GetString(messageText));
                 }
 
                 // This is set even when the intent carries no "msg" key.
@@ -131,7 +128,7 @@ namespace MileageBook.Approval.Android
                     {
                         // check that notification should be displayed inside the app 
                         if (MileageBook.Approval.Forms.Utilities.NotificationManager.ShowNotificationInApp(lockey))
-                            App.ShowNotificationAlert(mssgText);
+                            App.ShowNotificationAlert(messageText);
                     }
 				}
 				else
@@ -168,10 +165,10 @@ namespace MileageBook.Approval.Android
                         var builder = new global::Android.Support.V4.App.NotificationCompat.BigTextStyle(new global::Android.Support.V4.App.NotificationCompat.Builder(this, channelId)
 									.SetContentIntent(pendingIntent)
 									.SetContentTitle(appName)
-									.SetContentText(mssgText)
+									.SetContentText(messageText)
 									.SetAutoCancel(true)
 									.SetSmallIcon(Resource.Mipmap.launcher_Android))
-							.BigText(mssgText);
+							.BigText(messageText);
 
 						var notification = builder.Build();
 

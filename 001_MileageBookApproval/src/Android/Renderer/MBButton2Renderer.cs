@@ -20,8 +20,6 @@ namespace MileageBook.Approval.Android.Renderer
             base.OnElementChanged(e);
             if (e.NewElement != null)
             {
-                var mbButton = (MBButton2)e.NewElement;
-                
                 global::Android.Widget.Button btn = this.Control;
 
                 btn.SetAllCaps(false); // don't uppercase letters

@@ -19,8 +19,6 @@ namespace MileageBook.Approval.Android.Renderer
             base.OnElementChanged(e);
             if (e.NewElement != null)
             {
-                var mbButton = (MBButton)e.NewElement;
-
                 Control.SetAllCaps(false); // don't uppercase letters
             }
         }

@@ -20,25 +20,24 @@ namespace MileageBook.Approval.Android.Renderer
             base.OnElementChanged(e);
             if (e.NewElement != null)
             {
-                var mBEditor = (MBEditor)e.NewElement;
-                var entry = this.Control;
-                entry.SetTextColor(mBEditor.TextColor.ToAndroid());
-                entry.SetBackgroundColor(mBEditor.BackgroundColor.ToAndroid());
-                var font = mBEditor.Font;
+                var editor = (MBEditor)e.NewElement;
+                var editText = this.Control;
+                editText.SetTextColor(editor.TextColor.ToAndroid());
+                editText.SetBackgroundColor(editor.BackgroundColor.ToAndroid());
                 // Size is given in raw pixels, so FontSize is not scaled by screen density.
-                entry.SetTextSize(global::Android.Util.ComplexUnitType.Px, (float)mBEditor.Font.FontSize);
+                editText.SetTextSize(global::Android.Util.ComplexUnitType.Px, (float)editor.Font.FontSize);
 
                 // The drawable is applied only to enabled editors. Disabled ones keep the
                 // background color set above.
-                if (mBEditor.BackgroundResource != null && mBEditor.IsEnabled == true)
+                if (editor.BackgroundResource != null && editor.IsEnabled == true)
                 {
                     // See https://forums.xamarin.com/discussion/159924/how-to-have-background-colour-and-background-image-in-custom-renderer
                     String packageName = Context.PackageName;
-                    int id = Resources.GetIdentifier(mBEditor.BackgroundResource, "drawable", packageName);
+                    int id = Resources.GetIdentifier(editor.BackgroundResource, "drawable", packageName);
                     // GetIdentifier returns 0 when no drawable has that name, and then the
                     // background color stays.
                     if (id > 0)
-                        entry.SetBackgroundResource(id);
+                        editText.SetBackgroundResource(id);
                 }
             }
         }

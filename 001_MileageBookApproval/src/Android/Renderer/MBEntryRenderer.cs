@@ -25,7 +25,7 @@ namespace MileageBook.Approval.Android.Renderer
             if (e.NewElement != null)
             {
 
-                var view = (FormsEditText)Control;
+                var view = Control;
 
                 view.Hint = e.NewElement.Placeholder;
 

@@ -21,8 +21,7 @@ namespace MileageBook.Approval.Android.Renderer
         {
             if (Control != null)
             {
-                global::Android.Widget.ListView lv = (global::Android.Widget.ListView)Control;
-                lv.SetHeaderDividersEnabled(false);
+                Control.SetHeaderDividersEnabled(false);
             }
         }
         protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.ListView> e)
@@ -45,7 +44,7 @@ namespace MileageBook.Approval.Android.Renderer
             {
                 sizeRequest = base.GetDesiredSize(widthConstraint, heightConstraint);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // If the base measurement throws, it requests 300x300 with a 100x100 minimum
                 // instead.

@@ -13,7 +13,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Platform.Android;
 
-using Location = Xamarin.Forms.Maps.Position;
 
 [assembly: ExportRenderer(typeof(MBMap), typeof(MileageBook.Approval.Android.Renderer.MBMapRenderer))]
 namespace MileageBook.Approval.Android.Renderer
@@ -53,24 +52,24 @@ namespace MileageBook.Approval.Android.Renderer
                 return;
 
             GoogleMapOptions options = new GoogleMapOptions();
-            int mapnum;
+            int mapType;
             // Street and any other map type both fall back to the normal map.
             switch (FormsMap.MapType)
             {
                 case MapType.Hybrid:
-                    mapnum = (int)GoogleMap.MapTypeHybrid;
+                    mapType = GoogleMap.MapTypeHybrid;
                     break;
                 case MapType.Satellite:
-                    mapnum = (int)GoogleMap.MapTypeSatellite;
+                    mapType = GoogleMap.MapTypeSatellite;
                     break;
                 case MapType.Street:
-                    mapnum = (int)GoogleMap.MapTypeNormal;
+                    mapType = GoogleMap.MapTypeNormal;
                     break;
                 default:
-                    mapnum = (int)GoogleMap.MapTypeNormal;
+                    mapType = GoogleMap.MapTypeNormal;
                     break;
             }
-            options.InvokeMapType(mapnum);
+            options.InvokeMapType(mapType);
 
             map_view = new MapView(localContext, options);
             SetNativeControl(map_view);
@@ -141,7 +140,7 @@ namespace MileageBook.Approval.Android.Renderer
             }
         }
 
-        private Marker AddMarker(Location position, string title, string address)
+        private Marker AddMarker(Position position, string title, string address)
         {
             if (map!=null)
             {
@@ -170,7 +169,7 @@ namespace MileageBook.Approval.Android.Renderer
         /// <summary>
         /// Does nothing without a polyline. An empty list leaves the camera where it is.
         /// </summary>
-        private void BulkUpdateMapLine(List<Location> positions)
+        private void BulkUpdateMapLine(List<Position> positions)
         {
             if (mapLine==null)
                 return;
@@ -224,7 +223,7 @@ namespace MileageBook.Approval.Android.Renderer
                 // 25 px padding, animated over 1000 ms.
                 map.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(bounds.Build(), 25), 1000, null);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 try
                 {
@@ -232,7 +231,7 @@ namespace MileageBook.Approval.Android.Renderer
                     // throws if the map has not been laid out yet.
                     map.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(bounds.Build(), 25, 50, 50), 1000, null);
                 }
-                catch (Exception ex2)
+                catch (Exception)
                 {
                 }
             }

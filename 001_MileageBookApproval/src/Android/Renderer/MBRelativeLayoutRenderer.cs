@@ -45,7 +45,7 @@ namespace MileageBook.Approval.Android.Renderer
         }
 
 
-        MBRelativeLayout gestureListener;
+        MBRelativeLayout swipeLayout;
         GestureListener listener;
         GestureDetector detector;
 
@@ -68,7 +68,7 @@ namespace MileageBook.Approval.Android.Renderer
             }
 
             if (e.NewElement != null)
-                gestureListener = (MBRelativeLayout)e.NewElement;
+                swipeLayout = (MBRelativeLayout)e.NewElement;
 
             if (e.NewElement == null)
             {
@@ -93,8 +93,8 @@ namespace MileageBook.Approval.Android.Renderer
 
         public void RaiseSwipeEvent(MileageBook.Approval.Forms.Controls.SwipeEventArgs e)
         {
-            if (gestureListener != null)
-                gestureListener.OnSwipe(e);
+            if (swipeLayout != null)
+                swipeLayout.OnSwipe(e);
         }
     }
 }

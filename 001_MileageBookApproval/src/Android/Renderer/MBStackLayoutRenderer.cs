@@ -11,7 +11,7 @@ namespace MileageBook.Approval.Android.Renderer
 {
     public class MBStackLayoutRenderer : ViewRenderer
     {
-        MileageBook.Approval.Forms.Controls.MBStackLayout gestureListener;
+        MileageBook.Approval.Forms.Controls.MBStackLayout swipeLayout;
         GestureListener listener;
         GestureDetector detector;
 
@@ -34,7 +34,7 @@ namespace MileageBook.Approval.Android.Renderer
 
             if (e.NewElement != null)
             {
-                gestureListener = (MBStackLayout)e.NewElement;
+                swipeLayout = (MBStackLayout)e.NewElement;
             }
 
             // Unsubscribes when the element is detached, so the handlers don't outlive the
@@ -59,8 +59,8 @@ namespace MileageBook.Approval.Android.Renderer
         public void RaiseSwipeEvent(SwipeEventArgs e)
         {
             // Swipes arriving before an element is attached are dropped.
-            if (gestureListener != null)
-                gestureListener.OnSwipe(e);
+            if (swipeLayout != null)
+                swipeLayout.OnSwipe(e);
         }
 
         public class GestureListener : GestureDetector.SimpleOnGestureListener

@@ -27,7 +27,7 @@ namespace MileageBook.Approval.Android.Renderer
                     list.SetDrawSelectorOnTop(true);
                     list.VerticalFadingEdgeEnabled = false;
                 }
-                catch (Exception exx)
+                catch (Exception)
                 {
 
                 }

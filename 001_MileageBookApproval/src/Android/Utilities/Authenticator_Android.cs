@@ -21,14 +21,14 @@ namespace MileageBook.Approval.Android.Utilities
                 authContext = new AuthenticationContext(authContext.TokenCache.ReadItems().First().Authority);
             }
 
-            Uri returnURI = new Uri(returnUri);
+            Uri redirectUri = new Uri(returnUri);
 
             // The current Activity hosts the sign-in UI, so this needs a foreground Activity.
             var platformParameters = new PlatformParameters(CrossCurrentActivity.Current.Activity);
 
             // The email is only a hint for the account to show. The user may still sign in with a
             // different account.
-            return await authContext.AcquireTokenAsync(resource, clientId, returnURI, platformParameters, new UserIdentifier(email, UserIdentifierType.OptionalDisplayableId));
+            return await authContext.AcquireTokenAsync(resource, clientId, redirectUri, platformParameters, new UserIdentifier(email, UserIdentifierType.OptionalDisplayableId));
         }
     }
 }

@@ -49,8 +49,7 @@ namespace MileageBook.Approval.Android.Utilities
 
         public string MileageBookAppStoreLink()
         {
-            var appLink = "market://details?id=com.DorleRa.MileageBook.Android";
-            return appLink;
+            return "market://details?id=com.DorleRa.MileageBook.Android";
         }
 
         public bool SupportsFaceRecognition()
