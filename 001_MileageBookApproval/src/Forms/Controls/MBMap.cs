@@ -101,12 +101,12 @@ namespace MileageBook.Approval.Forms.Controls
             // Set before the new positions are stored, so the old route is cleared before the new
             // one is drawn.
             ClearRoute = true;
-            var temp = new List<Position>();
-            foreach (var rel in route)
+            var positions = new List<Position>();
+            foreach (var coordinate in route)
             {
-                temp.Add(rel.ToPosition());
+                positions.Add(coordinate.ToPosition());
             }
-            RoutePositions = temp;
+            RoutePositions = positions;
             Update = true;
         }
 

@@ -49,7 +49,7 @@ namespace MileageBook.Approval.Forms.Controls
 		/// A button is added only when its image source is non-null; its gesture recognizer is
 		/// taken as given.
 		/// </summary>
-		public static MBPageHeader Create(string title, ImageSource backButtonImageSource = null, IGestureRecognizer backButtonTap = null, ImageSource menuimagesrc = null, IGestureRecognizer menuGestureRecognizer = null)
+		public static MBPageHeader Create(string title, ImageSource backButtonImageSource = null, IGestureRecognizer backButtonTap = null, ImageSource menuButtonImageSource = null, IGestureRecognizer menuGestureRecognizer = null)
 		{
 			MBPageHeader view = new MBPageHeader
 			{
@@ -61,9 +61,9 @@ namespace MileageBook.Approval.Forms.Controls
 				view.SetBackButton(backButtonImageSource, backButtonTap);
 			}
 
-			if (menuimagesrc != null)
+			if (menuButtonImageSource != null)
 			{
-				view.SetMenuButton(menuimagesrc, menuGestureRecognizer);
+				view.SetMenuButton(menuButtonImageSource, menuGestureRecognizer);
 			}
 
 			return view;
@@ -92,7 +92,7 @@ namespace MileageBook.Approval.Forms.Controls
 
 			if (isIOS)
 				RowDefinitions.Add (new RowDefinition () {Height = new GridLength (AppDevice.IsiPhoneX ? 30 : 20)});
-			RowDefinitions.Add (new RowDefinition () {Height = new GridLength (40)});
+			RowDefinitions.Add (new RowDefinition () {Height = new GridLength (UIConstants.PageHeaderHeight)});
 
 			ColumnDefinitions.Add (new ColumnDefinition () { Width = new GridLength (40, GridUnitType.Absolute) });
 			ColumnDefinitions.Add (new ColumnDefinition () { Width = new GridLength (1, GridUnitType.Star) });
@@ -107,18 +107,18 @@ namespace MileageBook.Approval.Forms.Controls
 
 		StackLayout WrapButton(Image button)
 		{
-			StackLayout menuButtonWrapper = new StackLayout();
+			StackLayout buttonWrapper = new StackLayout();
 
-			menuButtonWrapper.WidthRequest = button.WidthRequest;
-			menuButtonWrapper.HeightRequest = button.HeightRequest;
-			menuButtonWrapper.BackgroundColor = Color.Transparent;
-			menuButtonWrapper.HorizontalOptions = LayoutOptions.Center;
-			menuButtonWrapper.VerticalOptions = LayoutOptions.Center;
+			buttonWrapper.WidthRequest = button.WidthRequest;
+			buttonWrapper.HeightRequest = button.HeightRequest;
+			buttonWrapper.BackgroundColor = Color.Transparent;
+			buttonWrapper.HorizontalOptions = LayoutOptions.Center;
+			buttonWrapper.VerticalOptions = LayoutOptions.Center;
 			// The 5-unit right margin is applied to both the back and the menu wrapper.
-			menuButtonWrapper.Margin = new Thickness(0, 0, 5, 0);
-			menuButtonWrapper.Children.Add(button);
+			buttonWrapper.Margin = new Thickness(0, 0, 5, 0);
+			buttonWrapper.Children.Add(button);
 
-			return menuButtonWrapper;
+			return buttonWrapper;
 		}
 
 		public void SetBackButton(ImageSource imageSource, IGestureRecognizer gestureRecognizer)

@@ -35,9 +35,9 @@ namespace MileageBook.Approval.Forms.Controls
 			label.BindingContext = this;
 			label.SetBinding(Label.TextProperty, "Text");
 
-			MBStackLayout tbGrid = new MBStackLayout();
-			tbGrid.Padding = new Thickness(5, 2, 0, 0);
-			tbGrid.Children.Add(label);
+			MBStackLayout labelStack = new MBStackLayout();
+			labelStack.Padding = new Thickness(5, 2, 0, 0);
+			labelStack.Children.Add(label);
 
 			Image image = new Image()
 				{
@@ -60,7 +60,7 @@ namespace MileageBook.Approval.Forms.Controls
 			// The image spans all three columns; the label sits only in the first, auto-sized
 			// column.
 			Children.Add (image, 0, 3, 0, 1);
-			Children.Add (tbGrid, 0, 0);
+			Children.Add (labelStack, 0, 0);
 
 		}
 

@@ -93,19 +93,19 @@ namespace MileageBook.Approval.Forms.Controls
 			label2.BindingContext = this;
 			label2.SetBinding(Label.TextProperty, "Text2");
 
-			MBStackLayout tbGrid1 = new MBStackLayout();
-			tbGrid1.Padding = new Thickness(5, 2, 0, 0);
-			tbGrid1.Children.Add(label1);
-			tbGrid1.BindingContext = this;
+			MBStackLayout labelStack1 = new MBStackLayout();
+			labelStack1.Padding = new Thickness(5, 2, 0, 0);
+			labelStack1.Children.Add(label1);
+			labelStack1.BindingContext = this;
 			// Label.IsVisibleProperty is the shared VisualElement property, so this binding also
 			// applies to a stack layout.
-			tbGrid1.SetBinding(Label.IsVisibleProperty, "IsVisible1");
+			labelStack1.SetBinding(Label.IsVisibleProperty, "IsVisible1");
 
-			MBStackLayout tbGrid2 = new MBStackLayout();
-			tbGrid2.Padding = new Thickness(5, 2, 0, 0);
-			tbGrid2.Children.Add(label2);
-			tbGrid2.BindingContext = this;
-			tbGrid2.SetBinding(Label.IsVisibleProperty, "IsVisible2");
+			MBStackLayout labelStack2 = new MBStackLayout();
+			labelStack2.Padding = new Thickness(5, 2, 0, 0);
+			labelStack2.Children.Add(label2);
+			labelStack2.BindingContext = this;
+			labelStack2.SetBinding(Label.IsVisibleProperty, "IsVisible2");
 
 			Image image = new Image()
 				{
@@ -137,13 +137,13 @@ namespace MileageBook.Approval.Forms.Controls
 			else if (count == 1)
 			{
 				// With a single enabled label, it always takes the left column.
-				if (enable1) Children.Add (tbGrid1, 0, 0);
-				else Children.Add (tbGrid2, 0, 0);
+				if (enable1) Children.Add (labelStack1, 0, 0);
+				else Children.Add (labelStack2, 0, 0);
 			}
 			else if (count == 2)
 			{
-				Children.Add (tbGrid1, 0, 0);
-				Children.Add (tbGrid2, 1, 0);
+				Children.Add (labelStack1, 0, 0);
+				Children.Add (labelStack2, 1, 0);
 			}
 
 		}

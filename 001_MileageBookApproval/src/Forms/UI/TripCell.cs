@@ -53,11 +53,10 @@ namespace MileageBook.Approval.Forms.UI
             mapButton.SetBinding(Button.ImageProperty, "MapPin");
             mapButton.Clicked += MapButton_Clicked;
 
-            Grid timeLayout = new Grid();
-            timeLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            timeLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            timeLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            Grid timeGrid = timeLayout;
+            Grid timeGrid = new Grid();
+            timeGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
             timeGrid.Children.Add(startStopTime, 0, 1, 0, 1);
 
@@ -90,11 +89,10 @@ namespace MileageBook.Approval.Forms.UI
             addressLayout.Children.Add(fromAddress);
             addressLayout.Children.Add(toAddress);
 
-            Grid addressTimeLayout = new Grid();
-            addressTimeLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            addressTimeLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            addressTimeLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            Grid addressTimeGrid = addressTimeLayout;
+            Grid addressTimeGrid = new Grid();
+            addressTimeGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            addressTimeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            addressTimeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 
             addressTimeGrid.Children.Add(addressLayout, 0, 1, 0, 1);
 

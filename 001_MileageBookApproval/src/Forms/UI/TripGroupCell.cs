@@ -22,7 +22,7 @@ namespace MileageBook.Approval.Forms.UI
 
             // Added to the grid without a position, so it shares row 0, column 0 with the label;
             // EndAndExpand pins it to the bottom edge of that cell.
-            var separater = new BoxView
+            var separator = new BoxView
             {
                 Color = Color.FromRgb(238, 238, 238),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -47,7 +47,7 @@ namespace MileageBook.Approval.Forms.UI
                 Children =
                 {
                     {nameLabel, 0, 1, 0, 1},
-                    separater
+                    separator
                 }
             };
         }

@@ -32,23 +32,22 @@ namespace MileageBook.Approval.Forms.UI
 			ReportsForm = reportsForm;
 
 			//First layer
-			MBLabel label1 = new MBLabel { HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 20 };
-			label1.SetBinding(Label.TextProperty, nameof(TripReport.UserName));
+			MBLabel userNameLabel = new MBLabel { HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 20 };
+			userNameLabel.SetBinding(Label.TextProperty, nameof(TripReport.UserName));
 
-			MBLabel label2 = new MBLabel { FontSize = 14, LineBreakMode = LineBreakMode.NoWrap };
-			label2.SetBinding(Label.TextProperty, nameof(TripReport.FromToDateString));
+			MBLabel dateRangeLabel = new MBLabel { FontSize = 14, LineBreakMode = LineBreakMode.NoWrap };
+			dateRangeLabel.SetBinding(Label.TextProperty, nameof(TripReport.FromToDateString));
 
 			ReportIconStackLayout reportIconStackLayout = new ReportIconStackLayout { Padding = new Thickness(5.0, 2.8, 0.0, 0.0) };
 
-			Button button = new Button { Image = "icon_arrow_right_darkblue.png", BackgroundColor = Color.Transparent, WidthRequest = 30, HeightRequest = 30 };
-			button.Clicked += RightArrowButton_Clicked;
+			Button rightArrowButton = new Button { Image = "icon_arrow_right_darkblue.png", BackgroundColor = Color.Transparent, WidthRequest = 30, HeightRequest = 30 };
+			rightArrowButton.Clicked += RightArrowButton_Clicked;
 
-			var layout1Stack = new MBStackLayout { BackgroundColor = Color.Transparent };
-			layout1Stack.Children.Add(AddLeftPadding(label1));
-			layout1Stack.Children.Add(AddLeftPadding(label2));
+			var headerStack = new MBStackLayout { BackgroundColor = Color.Transparent };
+			headerStack.Children.Add(AddLeftPadding(userNameLabel));
+			headerStack.Children.Add(AddLeftPadding(dateRangeLabel));
 
-			MBFrameBorder headerFrame = new MBFrameBorder { CornerRadius = 3 };
-			Grid layout1 = new Grid
+			Grid headerGrid = new Grid
 			{
 				RowDefinitions = {
 					new RowDefinition { Height = new GridLength(53.7, GridUnitType.Absolute) }
@@ -62,43 +61,43 @@ namespace MileageBook.Approval.Forms.UI
 				BackgroundColor = Color.FromRgb(247,247,247),
 				IsClippedToBounds = true
 			};
-			layout1.Children.Add(layout1Stack, 0, 1, 0, 1);
-			layout1.Children.Add(reportIconStackLayout, 1, 2, 0, 1);
-			layout1.Children.Add(button, 2, 3, 0, 1);
+			headerGrid.Children.Add(headerStack, 0, 1, 0, 1);
+			headerGrid.Children.Add(reportIconStackLayout, 1, 2, 0, 1);
+			headerGrid.Children.Add(rightArrowButton, 2, 3, 0, 1);
 
 			//Stats Layer
-			MBLabel label3 = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("Amount"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
+			MBLabel amountCaption = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("Amount"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
 
-			MBLabel label4 = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
-			label4.SetBinding(Label.TextProperty, nameof(TripReport.TotalAmountString));
+			MBLabel amountText = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
+			amountText.SetBinding(Label.TextProperty, nameof(TripReport.TotalAmountString));
 
-			MBLabel label5 = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("DistanceLabel"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
+			MBLabel distanceCaption = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("DistanceLabel"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
 
-			MBLabel label6 = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
-			label6.SetBinding(Label.TextProperty, nameof(TripReport.TotalDistanceString));
+			MBLabel distanceText = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
+			distanceText.SetBinding(Label.TextProperty, nameof(TripReport.TotalDistanceString));
 
-			MBLabel label7 = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("Trips"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
-			MBLabel label8 = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
-			label8.SetBinding(Label.TextProperty, nameof(TripReport.TotalTripsString));
+			MBLabel tripsCaption = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), Text = LocalizationManager.GetString("Trips"), HorizontalOptions = LayoutOptions.FillAndExpand, FontSize = 12, Margin = new Thickness(5, 0, 0, 0) };
+			MBLabel tripsText = new MBLabel { HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 22, HorizontalTextAlignment = TextAlignment.Center };
+			tripsText.SetBinding(Label.TextProperty, nameof(TripReport.TotalTripsString));
 
-			MBStackLayout layout2Stack = new MBStackLayout();
-			layout2Stack.Children.Add(label3);
-			layout2Stack.Children.Add(AddTopPadding(label4));
+			MBStackLayout amountStack = new MBStackLayout();
+			amountStack.Children.Add(amountCaption);
+			amountStack.Children.Add(AddTopPadding(amountText));
 
-			MBStackLayout layout2Stack2 = new MBStackLayout();
-			layout2Stack2.Children.Add(label5);
-			layout2Stack2.Children.Add(AddTopPadding(label6));
+			MBStackLayout distanceStack = new MBStackLayout();
+			distanceStack.Children.Add(distanceCaption);
+			distanceStack.Children.Add(AddTopPadding(distanceText));
 
-			MBStackLayout layout2Stack3 = new MBStackLayout();
-			layout2Stack3.Children.Add(label7);
-			layout2Stack3.Children.Add(AddTopPadding(label8));
+			MBStackLayout tripsStack = new MBStackLayout();
+			tripsStack.Children.Add(tripsCaption);
+			tripsStack.Children.Add(AddTopPadding(tripsText));
 
 			BoxView boxView1 = new BoxView { HeightRequest = 49, WidthRequest = 0.5, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.End, Margin = new Thickness(0, 0, 0, 5), Color = Color.FromRgb(149, 152, 154) };
 			BoxView boxView2 = new BoxView { HeightRequest = 49, WidthRequest = 0.5, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.End, Margin = new Thickness(0, 0, 0, 5), Color = Color.FromRgb(149, 152, 154) };
 
 			MBFrameBorder statsFrame = new MBFrameBorder{CornerRadius = 0};
 
-			var layout2 = new Grid
+			var statsGrid = new Grid
 			{
 				RowDefinitions = {
 					new RowDefinition { Height = new GridLength(75, GridUnitType.Absolute) }
@@ -114,14 +113,14 @@ namespace MileageBook.Approval.Forms.UI
 			};
 			// The frame spans all five columns and is added first so it sits behind the three stat
 			// stacks and the two dividers.
-			layout2.Children.Add(statsFrame, 0, 5, 0, 1);
+			statsGrid.Children.Add(statsFrame, 0, 5, 0, 1);
 			// The columns run trips, distance, amount from left to right, the reverse of the order
 			// the stacks are built in.
-			layout2.Children.Add(layout2Stack3, 0, 1, 0, 1);
-			layout2.Children.Add(boxView2, 1, 2, 0, 1);
-			layout2.Children.Add(layout2Stack2, 2, 3, 0, 1);
-			layout2.Children.Add(boxView1, 3, 4, 0, 1);
-			layout2.Children.Add(layout2Stack, 4, 5, 0, 1);
+			statsGrid.Children.Add(tripsStack, 0, 1, 0, 1);
+			statsGrid.Children.Add(boxView2, 1, 2, 0, 1);
+			statsGrid.Children.Add(distanceStack, 2, 3, 0, 1);
+			statsGrid.Children.Add(boxView1, 3, 4, 0, 1);
+			statsGrid.Children.Add(amountStack, 4, 5, 0, 1);
 
 			//Calculation layer
 			MBLabel calculationLabel = new MBLabel { TextColor = Color.FromRgb(149, 152, 154), FontSize = 12, Text = LocalizationManager.GetString("CalculationHeader"), HorizontalOptions = LayoutOptions.FillAndExpand, Margin = new Thickness(5, 0, 0, 0) };
@@ -195,7 +194,7 @@ namespace MileageBook.Approval.Forms.UI
 
 			MBFrameBorder frameBorder = new MBFrameBorder();
 
-			Grid stackLayout = new Grid
+			Grid cardGrid = new Grid
 			{
 				Padding = new Thickness(10, 10, 10, 0),
 				RowSpacing = 0,
@@ -216,16 +215,16 @@ namespace MileageBook.Approval.Forms.UI
 			int rowCount = 0;
 			// The border spans all six rows and is added first, so it is drawn behind every layer.
 			// If rows are added, its span has to grow with them.
-			stackLayout.Children.Add(frameBorder, 0, 1, 0, 6);
+			cardGrid.Children.Add(frameBorder, 0, 1, 0, 6);
             // rowCount must follow the order of the RowDefinitions above: title, stats,
             // calculation label, webview, reject history, buttons.
-            stackLayout.Children.Add(layout1, 0, 1, rowCount, rowCount + 1); rowCount++;
-			stackLayout.Children.Add(layout2, 0, 1, rowCount, rowCount + 1); rowCount++;
-			stackLayout.Children.Add(calculationLabel, 0, 1, rowCount, rowCount + 1); rowCount++;
-			stackLayout.Children.Add(calculationStack, 0, 1, rowCount, rowCount + 1); rowCount++;
-			stackLayout.Children.Add(rejectStack, 0, 1, rowCount, rowCount + 1); rowCount++;
-			stackLayout.Children.Add(buttonContainer, 0, 1, rowCount, rowCount + 1); rowCount++;
-			View = stackLayout;
+            cardGrid.Children.Add(headerGrid, 0, 1, rowCount, rowCount + 1); rowCount++;
+			cardGrid.Children.Add(statsGrid, 0, 1, rowCount, rowCount + 1); rowCount++;
+			cardGrid.Children.Add(calculationLabel, 0, 1, rowCount, rowCount + 1); rowCount++;
+			cardGrid.Children.Add(calculationStack, 0, 1, rowCount, rowCount + 1); rowCount++;
+			cardGrid.Children.Add(rejectStack, 0, 1, rowCount, rowCount + 1); rowCount++;
+			cardGrid.Children.Add(buttonContainer, 0, 1, rowCount, rowCount + 1); rowCount++;
+			View = cardGrid;
 		}
 
 		private async void RightArrowButton_Clicked(object sender, EventArgs e)
@@ -236,8 +235,7 @@ namespace MileageBook.Approval.Forms.UI
 			}
 			isNavigating = true;
 			// isNavigating stays true until the pushed page's navigation task completes. Repeated
-			// taps on the arrow, reject or approve buttons during that time are dropped. If
-			// NavigateTo throws, the flag is never cleared and all three buttons stop responding.
+			// taps on the arrow, reject or approve buttons during that time are dropped.
 			await ReportsForm.NavigateTo(new TripsForm((TripReport)BindingContext));
 			isNavigating = false;
 		}

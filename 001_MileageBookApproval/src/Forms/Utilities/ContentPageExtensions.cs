@@ -11,7 +11,7 @@ namespace MileageBook.Approval.Forms.Utilities
         /// With one allowed attempt the loops below never retry: a failure bumps attempt to 1 and
         /// the loop exits.
         /// </summary>
-        private const int MaxRetrys = 1;
+        private const int MaxAttempts = 1;
         /// <summary>
         /// Milliseconds to block the calling thread after a failed navigation, before the loop
         /// condition is checked again.
@@ -36,7 +36,7 @@ namespace MileageBook.Approval.Forms.Utilities
         {
             bool succeeded = false;
             int attempt = 0;
-            while (!succeeded && attempt < MaxRetrys)
+            while (!succeeded && attempt < MaxAttempts)
             {
                 try
                 {
@@ -63,7 +63,7 @@ namespace MileageBook.Approval.Forms.Utilities
         {
             bool succeeded = false;
             int attempt = 0;
-            while (!succeeded && attempt < MaxRetrys)
+            while (!succeeded && attempt < MaxAttempts)
             {
                 try
                 {
@@ -88,7 +88,7 @@ namespace MileageBook.Approval.Forms.Utilities
         {
             bool succeeded = false;
             int attempt = 0;
-            while (!succeeded && attempt < MaxRetrys)
+            while (!succeeded && attempt < MaxAttempts)
             {
                 try
                 {
