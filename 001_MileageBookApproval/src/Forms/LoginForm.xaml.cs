@@ -143,18 +143,18 @@ namespace MileageBook.Approval.Forms
                 HeightRequest = DisplaySize.Height
             };
 
-            var rl = new MBRelativeLayout();
-            rl.Children.Add(backgroundImageView, Constraint.Constant(0), Constraint.Constant(0), 
+            var rootLayout = new MBRelativeLayout();
+            rootLayout.Children.Add(backgroundImageView, Constraint.Constant(0), Constraint.Constant(0), 
                 Constraint.RelativeToParent(parent => { return parent.Width; }),
                 Constraint.RelativeToParent(parent => { return parent.Height; })
                 );
-            rl.Children.Add(grid, Constraint.Constant(0), Constraint.Constant(0), 
+            rootLayout.Children.Add(grid, Constraint.Constant(0), Constraint.Constant(0), 
                 Constraint.RelativeToParent(p => { return p.Width; }),
                 Constraint.RelativeToParent(p => { return p.Height; })
                 );
-            rl.Children.Add(activityView, xConstraint: Constraint.RelativeToParent(p => activityView.XValue(p)), yConstraint: Constraint.RelativeToParent(p => activityView.YValue(p)));
+            rootLayout.Children.Add(activityView, xConstraint: Constraint.RelativeToParent(p => activityView.XValue(p)), yConstraint: Constraint.RelativeToParent(p => activityView.YValue(p)));
 
-            Content = rl;
+            Content = rootLayout;
 
             if (ApprovalDataContext.DatabaseCreateOrUpdateNeeded())
             {

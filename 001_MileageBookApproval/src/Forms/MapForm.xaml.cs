@@ -50,8 +50,8 @@ namespace MileageBook.Approval.Forms
 
             InitializeComponent();
 
-            var backLayout = new TapGestureRecognizer();
-            backLayout.Command = new Command(async () =>
+            var backTap = new TapGestureRecognizer();
+            backTap.Command = new Command(async () =>
             {
                 // A second tap while the first back navigation is still awaited would start
                 // another pop, so taps are ignored until the first one finishes.
@@ -72,13 +72,13 @@ namespace MileageBook.Approval.Forms
                 isNavigating = false;
             });
 
-            var centerMapLayout = new TapGestureRecognizer();
-            centerMapLayout.Command = new Command(() =>
+            var centerMapTap = new TapGestureRecognizer();
+            centerMapTap.Command = new Command(() =>
             {
                 map.CenterCamera();
             });
 
-            var headerLayout = MBPageHeader.Create(LocalizationManager.GetString("MapFormTitle"), ImageSources.BackButton, backLayout, ImageSources.CenterMapButton, centerMapLayout);
+            var headerLayout = MBPageHeader.Create(LocalizationManager.GetString("MapFormTitle"), ImageSources.BackButton, backTap, ImageSources.CenterMapButton, centerMapTap);
 
             // Fallback centre and a 200 km radius, used when the trip has no stored coordinates
             // yet.
@@ -196,7 +196,7 @@ namespace MileageBook.Approval.Forms
             else
             {
                 // Get trip coordinates from server
-                this.threadGetCoordinates = new Thread(new ThreadStart(this.BeginGetCoordinates));
+                this.threadGetCoordinates = new Thread(this.BeginGetCoordinates);
                 this.threadGetCoordinates.Start();
 
                 activityView.IsVisible = true;
@@ -238,11 +238,11 @@ namespace MileageBook.Approval.Forms
         /// </summary>
         void Connection_Failed(object sender, FailedEventArgs e)
         {
-            Device.BeginInvokeOnMainThread(new Action(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 activityView.IsVisible = false;
                 DisplayAlert(LocalizationManager.GetString("ConnectionFailedCaption"), LocalizationManager.GetString("ConnectionFailedMessage"),LocalizationManager.GetString("ErrorButton"));
-            }));
+            });
         }
 
         private async void ShowMessage(string caption, string msg, string button)
@@ -283,7 +283,7 @@ namespace MileageBook.Approval.Forms
         /// </summary>
         void Connection_Success(object sender, EventArgs e)
         {
-            Device.BeginInvokeOnMainThread(new Action(() => OnConnectionSucceeded((ConnectionManager)sender)));
+            Device.BeginInvokeOnMainThread(() => OnConnectionSucceeded((ConnectionManager)sender));
         }
     }
 }

@@ -127,7 +127,7 @@ namespace MileageBook.Approval.Forms
             cancelButton = new MBButton()
             {
                 Text = LocalizationManager.GetString("ButtonCancel"),
-                HeightRequest = 45,
+                HeightRequest = UIConstants.ButtonHeight,
             };
             cancelButton.Clicked += (sender, e) =>
             {
@@ -137,7 +137,7 @@ namespace MileageBook.Approval.Forms
             rejectButton = new MBButton()
             {
                 Text = LocalizationManager.GetString("ButtonReject"),
-                HeightRequest = 45,
+                HeightRequest = UIConstants.ButtonHeight,
             };
             rejectButton.Clicked += (sender, e) =>
             {
@@ -332,7 +332,7 @@ namespace MileageBook.Approval.Forms
 
         void Connection_Failed(object sender, FailedEventArgs e)
         {
-            Device.BeginInvokeOnMainThread(new Action(() => OnConnectionFailed()));
+            Device.BeginInvokeOnMainThread(() => OnConnectionFailed());
         }
 
         private async void ShowErrorMessage(string msg)
@@ -383,7 +383,7 @@ namespace MileageBook.Approval.Forms
 
         void Connection_Success(object sender, EventArgs e)
         {
-            Device.BeginInvokeOnMainThread(new Action(() => OnConnectionSucceeded((ConnectionManager)sender)));
+            Device.BeginInvokeOnMainThread(() => OnConnectionSucceeded((ConnectionManager)sender));
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace MileageBook.Approval.Forms
 
             var headerLayout =  MBPageHeader.Create(LocalizationManager.GetString("ReportFormTitle"), ImageSources.BackButton, tapGestureRecognizer);
 
-            var line = MBTextBar.Create(LocalizationManager.GetString("InformationHeader"));
+            var informationHeader = MBTextBar.Create(LocalizationManager.GetString("InformationHeader"));
             var calculationHeader = MBTextBar.Create(LocalizationManager.GetString("CalculationHeader"));
 
             activityView = new MBActivityIndicatorView();
@@ -88,10 +88,10 @@ namespace MileageBook.Approval.Forms
             periodValueLabel.BindingContext = Report;
             periodValueLabel.SetBinding(Label.TextProperty, "FromToDateString");
 
-            var nameValueLabel = new MBLabel { Text = LocalizationManager.GetLabelString("NameLabel") };
-            var nameLabel = new MBLabel();
-            nameLabel.BindingContext = Report;
-            nameLabel.SetBinding(Label.TextProperty, "UserName");
+            var nameLabel = new MBLabel { Text = LocalizationManager.GetLabelString("NameLabel") };
+            var nameValueLabel = new MBLabel();
+            nameValueLabel.BindingContext = Report;
+            nameValueLabel.SetBinding(Label.TextProperty, "UserName");
 
             var amountLabel = new MBLabel { Text = LocalizationManager.GetLabelString("TotalAmountLabel") };
             amountText = new MBLabel();
@@ -137,8 +137,8 @@ namespace MileageBook.Approval.Forms
             grid.Children.Add(periodLabel, 0, 1, 0, 1);
             grid.Children.Add(periodValueLabel, 1, 2, 0, 1);
 
-            grid.Children.Add(nameValueLabel, 0, 1, 1, 2);
-            grid.Children.Add(nameLabel, 1, 2, 1, 2);
+            grid.Children.Add(nameLabel, 0, 1, 1, 2);
+            grid.Children.Add(nameValueLabel, 1, 2, 1, 2);
 
             grid.Children.Add(amountLabel, 0, 1, 2, 3);
             grid.Children.Add(amountText, 1, 2, 2, 3);
@@ -234,9 +234,9 @@ namespace MileageBook.Approval.Forms
 
             layout.Children.Add(headerLayout, Constraint.RelativeToParent(p => 0),
                 Constraint.RelativeToParent(p => headerLayout.YConstraint));
-            layout.Children.Add(line, Constraint.RelativeToParent(p => 0), Constraint.RelativeToView(headerLayout,
+            layout.Children.Add(informationHeader, Constraint.RelativeToParent(p => 0), Constraint.RelativeToView(headerLayout,
                 (p, v) => v.Y + v.Height));
-            layout.Children.Add(grid, Constraint.RelativeToParent(p => DefaultTopPadding), Constraint.RelativeToView(line,
+            layout.Children.Add(grid, Constraint.RelativeToParent(p => DefaultTopPadding), Constraint.RelativeToView(informationHeader,
                  (p, v) => v.Y + v.Height + DefaultLeftPadding));
             layout.Children.Add(calculationHeader, Constraint.RelativeToParent(p => 0), Constraint.RelativeToView(grid,
                  (p, v) => v.Y + v.Height + DefaultLeftPadding));

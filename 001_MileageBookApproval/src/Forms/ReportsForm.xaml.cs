@@ -82,7 +82,7 @@ namespace MileageBook.Approval.Forms
                     else if (menu == MENU_SYNCHRONIZE)
                     {
                         // The flag is cleared here because this return skips the reset at the end.
-                        if (IsRefreshingReportListView)
+                        if (isRefreshingReportListView)
                         {
                             isNavigating = false;
                             return;
@@ -133,9 +133,7 @@ namespace MileageBook.Approval.Forms
                 SeparatorVisibility = SeparatorVisibility.None,
             };
 
-            var reports = GetTripReports();
-
-            listViewReports.ItemsSource = reports;
+            listViewReports.ItemsSource = GetTripReports();
             listViewReports.ItemTemplate = new DataTemplate(() => NewTripReportCell());
             listViewReports.RefreshCommand = RefreshReportsCommand;
             listViewReports.ItemSelected += async (sender, e) =>
@@ -226,7 +224,7 @@ namespace MileageBook.Approval.Forms
         MBLabel noDataLabel;
         ListView listViewReports;
         MBActivityIndicatorView activityView;
-        bool IsRefreshingReportListView;
+        bool isRefreshingReportListView;
         Command refreshReportsCommand;
 
         MBPageHeader headerLayout;
@@ -256,9 +254,7 @@ namespace MileageBook.Approval.Forms
 
         TripReportCell NewTripReportCell()
         {
-            var cell = new TripReportCell(this);
-
-            return cell;
+            return new TripReportCell(this);
         }
 
         public Command RefreshReportsCommand
@@ -269,7 +265,7 @@ namespace MileageBook.Approval.Forms
                 // running, which blocks a second pull.
                 return refreshReportsCommand ?? (refreshReportsCommand = new Command(ExecuteRefreshReportsCommand, () =>
                 {
-                    return !IsRefreshingReportListView;
+                    return !isRefreshingReportListView;
                 }));
             }
         }
@@ -278,12 +274,12 @@ namespace MileageBook.Approval.Forms
         {
             TrackerManager.Track("Pull to refresh used");
 
-            if (IsRefreshingReportListView)
+            if (isRefreshingReportListView)
                 return;
 
             // The flag must be set before syncing. CompleteRefreshReports ends the pull spinner
             // only when it sees this flag.
-            IsRefreshingReportListView = true;
+            isRefreshingReportListView = true;
             RefreshReportsCommand.ChangeCanExecute();
 
             // False is passed because the list shows its own refresh spinner.
@@ -294,9 +290,9 @@ namespace MileageBook.Approval.Forms
         {
             // This guard makes the cleanup run once per pull. It is a no-op for syncs started from
             // the menu or a notification.
-            if (IsRefreshingReportListView)
+            if (isRefreshingReportListView)
             {
-                IsRefreshingReportListView = false;
+                isRefreshingReportListView = false;
                 RefreshReportsCommand.ChangeCanExecute();
                 listViewReports.EndRefresh();
             }

@@ -70,9 +70,7 @@ namespace MileageBook.Approval.Forms
 				IsPullToRefreshEnabled = false
 			};
 
-			var items = SixtyDaysRuleSheetTotalItem.GetItems(Report.ReportID);
-
-			lvSheet.ItemsSource = items;
+			lvSheet.ItemsSource = SixtyDaysRuleSheetTotalItem.GetItems(Report.ReportID);
 			lvSheet.ItemTemplate = new DataTemplate(typeof(SixtyDaysRuleSheetItemCell));
 			lvSheet.ItemSelected += delegate (object sender, SelectedItemChangedEventArgs e)
 			{

@@ -157,7 +157,7 @@ namespace MileageBook.Approval.Forms
 
 			#region Labels
 
-			MBLabel datelabel = new MBLabel
+			MBLabel dateLabel = new MBLabel
 			{
 				Text = LocalizationManager.GetLabelString("DateLabel")
 			};
@@ -197,12 +197,12 @@ namespace MileageBook.Approval.Forms
 				Text = ""
 			};
 
-			MBLabel locationField = new MBLabel
+			MBLabel idFieldLabel = new MBLabel
 			{
 				Text = App.Settings.IDFieldLocalizedLabelString
 			};
 
-			MBLabel idLabel = new MBLabel
+			MBLabel idFieldText = new MBLabel
 			{
 				Text = ""
 			};
@@ -238,7 +238,7 @@ namespace MileageBook.Approval.Forms
 				Text = ""
 			};
 
-            #region Time
+            #region Odometer
 
             MBLabel odometerStartLabel = new MBLabel
 			{
@@ -317,7 +317,7 @@ namespace MileageBook.Approval.Forms
 			MakeBinding(startTime, "StartTimeString");
 			MakeBinding(stopTime, "StopTimeString");
 			MakeBinding(destination, "TripName");
-			MakeBinding(idLabel, "TripIDField");
+			MakeBinding(idFieldText, "TripIDField");
 			MakeBinding(fromText, "FromAddress");
 			MakeBinding(toText, "ToAddress");
 			MakeBinding(odometerStartText, "OdometerStart");
@@ -355,7 +355,7 @@ namespace MileageBook.Approval.Forms
 			// Rows are filled in order, one label and one value per row; the column span 0..1 is
 			// the caption and 1..2 the value.
 			int row = 0;
-			allGrid.Children.Add(datelabel, 0, 1, row, row + 1);
+			allGrid.Children.Add(dateLabel, 0, 1, row, row + 1);
 			allGrid.Children.Add(startDate, 1, 2, row, row + 1);
 			row++;
 			allGrid.Children.Add(timeLabel, 0, 1, row, row + 1);
@@ -364,8 +364,8 @@ namespace MileageBook.Approval.Forms
 			allGrid.Children.Add(purposeLabel, 0, 1, row, row + 1);
 			allGrid.Children.Add(destination, 1, 2,row, row + 1);
 			row++;
-			allGrid.Children.Add(locationField, 0, 1, row, row + 1);
-			allGrid.Children.Add(idLabel, 1, 2, row, row + 1);
+			allGrid.Children.Add(idFieldLabel, 0, 1, row, row + 1);
+			allGrid.Children.Add(idFieldText, 1, 2, row, row + 1);
 			row++;
 			allGrid.Children.Add(fromLabel, 0, 1, row, row + 1);
 			allGrid.Children.Add(fromText, 1, 2, row, row + 1);
@@ -380,35 +380,35 @@ namespace MileageBook.Approval.Forms
 				allGrid.Children.Add(tripTypeText, 1, 2, row, row + 1);
 			}
 
-			Grid timeGrid = new Grid()
+			Grid odometerGrid = new Grid()
 			{
 				Padding = new Thickness(10, 5, 10, 5),
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
 
-			timeGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-			timeGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+			odometerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+			odometerGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 			// Four quarter-width columns, the value columns narrowed by the right padding; only
 			// the first two hold children.
-			timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DisplaySize.Width / 4, GridUnitType.Absolute) });
-			timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((DisplaySize.Width / 4) - UIConstants.DefaultRightPadding, GridUnitType.Absolute) });
-			timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DisplaySize.Width / 4, GridUnitType.Absolute) });
-			timeGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((DisplaySize.Width / 4) - UIConstants.DefaultRightPadding, GridUnitType.Absolute) });
+			odometerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DisplaySize.Width / 4, GridUnitType.Absolute) });
+			odometerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((DisplaySize.Width / 4) - UIConstants.DefaultRightPadding, GridUnitType.Absolute) });
+			odometerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DisplaySize.Width / 4, GridUnitType.Absolute) });
+			odometerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength((DisplaySize.Width / 4) - UIConstants.DefaultRightPadding, GridUnitType.Absolute) });
 
 			if (App.Settings.UseOdometer)
 			{
 				// The row counter is reused and starts again at 0 for this grid.
 				row = 0;
-				timeGrid.Children.Add(odometerStartLabel, 0, 1, row, row + 1);
-				timeGrid.Children.Add(odometerStartText, 1, 2, row, row + 1);
+				odometerGrid.Children.Add(odometerStartLabel, 0, 1, row, row + 1);
+				odometerGrid.Children.Add(odometerStartText, 1, 2, row, row + 1);
 				row++;
-				timeGrid.Children.Add(odometerEndLabel, 0, 1, row, row + 1);
-				timeGrid.Children.Add(odometerEndText, 1, 2, row, row + 1);
+				odometerGrid.Children.Add(odometerEndLabel, 0, 1, row, row + 1);
+				odometerGrid.Children.Add(odometerEndText, 1, 2, row, row + 1);
 			}
 			else
 			{
 				odometerHeader.IsVisible = false;
-				timeGrid.IsVisible = false;
+				odometerGrid.IsVisible = false;
 			}
 
 			Grid totalGrid = new Grid
@@ -435,7 +435,7 @@ namespace MileageBook.Approval.Forms
 			MBStackLayout content = new MBStackLayout
 			{
 				Orientation = StackOrientation.Vertical,
-				Children = { iconStackLayout, tripHeader, allGrid, odometerHeader, timeGrid, totalHeader, totalGrid, notesHeader, editStack }
+				Children = { iconStackLayout, tripHeader, allGrid, odometerHeader, odometerGrid, totalHeader, totalGrid, notesHeader, editStack }
 			};
 
 			ScrollView scrollView = new ScrollView
@@ -463,7 +463,7 @@ namespace MileageBook.Approval.Forms
 			if (App.Settings.UseOdometer)
 			{
 				MakeBinding(odometerHeader, IsVisibleProperty, Trip, "UseOdometer");
-				MakeBinding(timeGrid, IsVisibleProperty, Trip, "UseOdometer");
+				MakeBinding(odometerGrid, IsVisibleProperty, Trip, "UseOdometer");
 				MakeBinding(odometerStartLabel, IsVisibleProperty, Trip, "UseOdometer");
 				MakeBinding(odometerStartText, IsVisibleProperty, null, "UseOdometer");
 				MakeBinding(odometerEndLabel, IsVisibleProperty, Trip, "UseOdometer");
@@ -471,8 +471,8 @@ namespace MileageBook.Approval.Forms
 			}
 
 			// Hides the ID caption and value when the trip has no ID field.
-			MakeBinding(locationField, IsVisibleProperty, Trip, "UseIDField");
-			MakeBinding(idLabel, IsVisibleProperty, null, "UseIDField");
+			MakeBinding(idFieldLabel, IsVisibleProperty, Trip, "UseIDField");
+			MakeBinding(idFieldText, IsVisibleProperty, null, "UseIDField");
 			#endregion
 
 			#region Layout
@@ -543,7 +543,7 @@ namespace MileageBook.Approval.Forms
 		}
 
 		/// <summary>
-		/// Return to previous screen (ReportViewForm)
+		/// Return to previous screen (TripsForm)
 		/// </summary>
 		public async void GoBack()
 		{

@@ -202,10 +202,10 @@ namespace MileageBook.Approval.Forms
 
             // Coordinates are looked up locally by the trip's UniqueID. An empty result means none
             // are stored yet, and they are requested from the server instead.
-            var trips = TripCoordinate.GetTripCoordinates(selectedMapTrip.UniqueID);
-            if (trips.Count > 0)
+            var coordinates = TripCoordinate.GetTripCoordinates(selectedMapTrip.UniqueID);
+            if (coordinates.Count > 0)
             {
-                mapView.UpdateMap(trips);
+                mapView.UpdateMap(coordinates);
 
                 mapView.CenterCamera();
 
